@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace quateVio
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

@@ -1,0 +1,43 @@
+using quateVio.Models;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace quateVio.Models
+{
+    class TehsilMasterDatabase
+    {
+        SQLite.SQLiteConnection conn;
+        public TehsilMasterDatabase()
+        {
+            conn = DependencyService.Get<ISQLite>().GetConnection();
+            conn.CreateTable<TehsilMaster>();
+        }
+        public IEnumerable<TehsilMaster> GetTehsilMaster(string Querryhere)
+        {
+            return conn.Query<TehsilMaster>(Querryhere).ToList();
+        }
+        public IEnumerable<TehsilMaster> GetTehsilMasterCustom(string Querryhere, string[] array)
+        {
+            return conn.Query<TehsilMaster>(Querryhere, array).ToList();
+        }
+        public string AddTehsilMaster(TehsilMaster service)
+        {
+            conn.Insert(service);
+            return "success";
+        }
+        public string DeleteTehsilMaster()
+        {
+            conn.Query<TehsilMaster>("delete from TehsilMaster");
+            return "success";
+        }
+        public string  InsertTehsils()
+        {
+            string jsonString =
+                @"INSERT INTO TehsilMaster (districtcode, tehsilcode, tehsilNameEng, tehsilNameLocal) VALUES ('01', '13', 'KAKIRA (ST)', 'ककीरा (उप तह0)'), ('01', '04', 'CHAMBA', 'चम्बा'), ('01', '02', 'CHAURAH', 'चुराह'), ('01', '10', 'DALHAUSIE', 'डलहौजी'), ('01', '11', 'Dharwala(ST)', 'धरवाला (उप-तहसील)'), ('01', '12', 'Pukhri (ST)', 'पुखरी (उप-तहसील)'), ('01', '01', 'PANGI', 'पांगी'), ('01', '05', 'BHATTIYAT', 'भटियाट'), ('01', '08', 'BHARMAUR', 'भरमौर'), ('01', '09', 'BHALAI (ST)', 'भलाई'), ('01', '03', 'SALUNI', 'सलूनी'), ('01', '06', 'SIHUNTA(ST)', 'सिहुन्ता'), ('01', '07', 'HOLI (ST)', 'होली'), ('02', '29', 'Alampur(ST)', 'आलमपुर (उप-तहसील)'), ('02', '02', 'INDORA', 'इन्दोरा'), ('02', '35', 'Sub Tehsil Sulah', 'उप तहसील सुलह'), ('02', '06', 'KANGRA', 'कांगङा'), ('02', '23', 'Kotla(ST)', 'कोटला (उप-तहसील)'), ('02', '14', 'KHUNDIAN', 'खुन्डिया'), ('02', '25', 'Gangath(ST)', 'गंगंथ (उप-तहसील)'), ('02', '27', 'Chadiyar(ST)', 'चदियार (उप-तहसील)'), ('02', '15', 'JAISINGHPUR', 'जयसिंहपुर'), ('02', '20', 'JWALAMUKHI', 'ज्वालामुखी'), ('02', '04', 'JAWALI', 'ज्वाली'), ('02', '11', 'JASWAN', 'जसवां'), ('02', '30', 'Dada Siba', 'डाडा सिबा'), ('02', '17', 'THURAL (ST)', 'थुरल'), ('02', '28', 'Darini(ST)', 'दरीनी (उप-तहसील)'), ('02', '12', 'DEHRA GOPIPUR', 'देहरा गोपीपुर'), ('02', '07', 'DHARMSALA', 'धर्मशाला'), ('02', '09', 'DHEERA (ST)', 'धीरा'), ('02', '21', 'NAGROTA BAGWAN', 'नगरोटा बगवां'), ('02', '22', 'NAGROTA SURIAN', 'नगरोटा सुरियाँ'), ('02', '01', 'NURPUR', 'नूरपुर'), ('02', '26', 'PANCHRUKHI (SUB-TEHSIL)', 'पंचरुखी (उप-तहसील)'), ('02', '34', 'Paragpur (ST)', 'परागपुर (उप-तहसील)'), ('02', '08', 'PALAMPUR', 'पालमपुर'), ('02', '03', 'FATEHPUR (ST)', 'फतहपुर'), ('02', '10', 'BAROH', 'बङोह'), ('02', '16', 'BAIJNATH', 'बैजनाथ'), ('02', '32', 'Bhabharna (ST)', 'भवारना (उप-तहसील)'), ('02', '31', 'Majheen (ST)', 'मझीण (उप-तहसील)'), ('02', '19', 'MULTHAN', 'मुलथान'), ('02', '13', 'RAKKAR (ST)', 'रक्कङ'), ('02', '33', 'Lagru (ST)', 'लागड़ू (उप-तहसील)'), ('02', '18', 'SHAHPUR', 'शाहपुर'), ('02', '05', 'HARCHAKIAN (ST)', 'हरचकिया'), ('02', '24', 'Haripur(ST)', 'हरिपुर (उप-तहसील)'), ('03', '09', 'Kangoo (ST)', 'कांगू (उप-तहसील)'), ('03', '07', 'GALORE', 'गलोड़'), ('03', '01', 'TIHRA SUJANPUR', 'टीहरा सुजानपुर'), ('03', '06', 'DHATWAL AT BIJHARI', 'ढटवाल स्थित बिझड़ी'), ('03', '02', 'NADAUN', 'ऩादौन'), ('03', '04', 'BARSAR', 'ब़ड़सर'), ('03', '08', 'BAMSON', 'बमसन'), ('03', '10', 'BHOTA (SUB-TEHSIL)', 'भोटा (उप-तहसील)'), ('03', '05', 'BHORANJ', 'भोरंज'), ('03', '03', 'HAMIRPUR', 'हमीरपुर'), ('04', '01', 'AMB', 'अम्ब'), ('04', '06', 'Ispur(ST)', 'ईसपुर (उप-तहसील)'), ('04', '11', 'Sub Tehsil Gagret', 'उप तहसील गगरेट'), ('04', '10', 'Bihru Kalan (ST)', 'उप तहसील बीहड़ू कलां'), ('04', '05', 'BAHRWAIN(ST)', 'उप तहसील भरवांई'), ('04', '12', 'Sub Tehsil Mehatpur Basdehra', 'उप तहसील मैहतपुर बसदेहड़ा'), ('04', '03', 'UNA', 'ऊना'), ('04', '08', 'Ghanari', 'घनारी'), ('04', '07', 'Jol(ST)', 'जोल (उप-तहसील)'), ('04', '09', 'Dulehar (ST)', 'दुलैहड़ (उप-तहसील)'), ('04', '02', 'BANGANA', 'बंगाना'), ('04', '04', 'HAROLI', 'हरोली'), ('05', '07', 'KALOL (ST)', 'कलोल (उप-तहसील)'), ('05', '01', 'GHUMARWIN', 'घुमारवीं'), ('05', '02', 'JHANDUTA', 'झन्डुत्ता'), ('05', '03', 'NAINA DEVI (ST)', 'नैना-देवी'), ('05', '05', 'NAMHOL (ST)', 'नम्होल'), ('05', '04', 'BILASPUR SADAR', 'बिलासपुर-सदर'), ('05', '06', 'Bharari (ST)', 'भराड़ी(उप-तहसील)'), ('06', '12', 'AUT (ST)', 'अट (उप तहसील)'), ('06', '24', 'KATAULA (ST)', 'कतौला (उप तहसील)'), ('06', '15', 'KARSOG', 'करसोग'), ('06', '05', 'KOTLI (ST)', 'कोटली'), ('06', '11', 'CHACHYOT', 'चच्योट'), ('06', '23', 'CHHATARI', 'छतरी'), ('06', '01', 'JOGINDARNAGAR', 'जोगिन्दरनगर'), ('06', '20', 'Tikken(ST)', 'टिक्कन (उप तहसील)'), ('06', '18', 'TIHRA(ST)', 'टिहरा (उप तहसील)'), ('06', '21', 'Dehar', 'डैहर'), ('06', '14', 'THUNAG', 'थुनाग'), ('06', '16', 'DHARAMPUR (ST)', 'धर्मपुर'), ('06', '10', 'NIHRI', 'निहरी'), ('06', '06', 'PADHAR', 'पधर'), ('06', '22', 'PANGANA', 'पांगणा'), ('06', '08', 'BALDWARA', 'बलद्वाड़ा'), ('06', '17', 'BALH', 'बल्ह'), ('06', '28', 'Bagachanogi', 'बागाचनोगी'), ('06', '13', 'BALI CHOWKI (ST)', 'बाली-चौकी'), ('06', '19', 'Bhadrota(ST)', 'भदरोता (उप तहसील)'), ('06', '26', 'MAKRIRI(ST)', 'मकरीड़ी (उप तहसील)'), ('06', '27', 'Mandap', 'मण्डप'), ('06', '07', 'MANDI', 'मण्डी'), ('06', '25', 'REWALSAR (ST)', 'रिवालसर (उप तहसील)'), ('06', '02', 'LAD BHAROL', 'लडभड़ोल'), ('06', '09', 'SUNDARNAGAR', 'सुन्दरनगर'), ('06', '03', 'SANDHOL (ST)', 'सन्धोल'), ('06', '04', 'SARKAGHAT', 'सरकाघाट'), ('07', '04', 'ANI (ST)', 'आनी'), ('07', '01', 'KULLU', 'कुल्लू'), ('07', '08', 'Nither (ST)', 'निथर (उप-तहसील)'), ('07', '05', 'NIRMAND', 'निरमंड'), ('07', '03', 'BANJAR', 'बंजार'), ('07', '07', 'Bhunter', 'भून्तर'), ('07', '06', 'Manali', 'मनाली'), ('07', '02', 'SAINJ (ST)', 'सैंज'), ('08', '01', 'UDAIPUR (ST)', 'उदयपुर'), ('08', '02', 'LAHUL', 'लाहौल'), ('08', '03', 'SPITI', 'स्पीति'), ('09', '20', 'KOTGARH (ST)', 'उप तहसील कोटगढ़'), ('09', '13', 'KUPVI', 'कुपवी'), ('09', '06', 'KUMHARSAIN', 'कुमारसैन'), ('09', '11', 'KOTKHAI', 'कोटखाई'), ('09', '16', 'CHIRGAON', 'चड़गाँव'), ('09', '12', 'CHAUPAL', 'चौपाल'), ('09', '04', 'JUNGA (ST)', 'जुन्गा'), ('09', '15', 'JUBBAL', 'जुब्बल'), ('09', '10', 'TIKKAR (ST)', 'टिक्कर'), ('09', '05', 'THEOG', 'ठियोग'), ('09', '17', 'DODRA KAWAR', 'डोडरा-क्वार'), ('09', '19', 'DEHA (ST)', 'देहा (उप तहसील)'), ('09', '18', 'DHAMI (ST)', 'धामी (उप तहसील)'), ('09', '07', 'NANKHARI', 'ननखड़ी'), ('09', '14', 'NERUA', 'नेरवा'), ('09', '08', 'RAMPUR', 'रामपुर'), ('09', '09', 'ROHRU', 'रोहड़ू'), ('09', '02', 'SHIMLA RURAL', 'शिमला(ग्रामीण)'), ('09', '03', 'SHIMLA URBAN', 'शिमला(शहरी)'), ('09', '01', 'SEONI', 'सुन्नी'), ('10', '01', 'ARKI', 'अर्की'), ('10', '06', 'KANDAGHAT', 'कण्डाघाट'), ('10', '11', 'KUNIHAR (ST)', 'कुनिहार (उप तहसील)'), ('10', '04', 'KRISHANGARH (ST)', 'कृ़ष्णगढ़'), ('10', '05', 'KASAULI', 'कसौली'), ('10', '09', 'DARLAGHAT', 'दाडलाघाट'), ('10', '03', 'NALAGARH', 'नालागढ़'), ('10', '12', 'PANJEHRA (ST)', 'पंजेहरा (उप तहसील)'), ('10', '08', 'BADDI', 'बद्दी'), ('10', '10', 'Mamlig(ST)', 'ममलीग (उप-तहसील)'), ('10', '02', 'RAMSHAHR', 'रामशहर'), ('10', '07', 'SOLAN', 'सोलन'), ('11', '07', 'KAMRAU', 'कमऱऊ'), ('11', '04', 'DADAHU', 'ददाहू'), ('11', '03', 'NAHAN', 'नाहन'), ('11', '10', 'NOHRADHAR', 'नौहराधार'), ('11', '12', 'Narag (ST)', 'ऩारग (उप-तहसील)'), ('11', '02', 'PACHHAD', 'पच्छ़ाद'), ('11', '09', 'PAJHOTA (ST)', 'पझौता (उप-तहसील)'), ('11', '06', 'PAONTA SAHIB', 'पांवटा साहिब'), ('11', '05', 'RENUKA', 'रेणुका जी'), ('11', '01', 'RAJGARH', 'राजगढ़'), ('11', '11', 'Rohnat (ST)', 'रोहनाट (उप-तहसील)'), ('11', '08', 'SHILLAI', 'शिलाई'), ('11', '13', 'HARIPURDHAR (ST)', 'हरिपुरधार (उप-तहसील)'), ('12', '04', 'KALPA', 'कल्पा'), ('12', '07', 'TAPRI (ST)', 'टापरी (उप-तहसील)'), ('12', '05', 'NICHAR', 'निचार'), ('12', '02', 'POOH', 'पूह'), ('12', '03', 'MORANG', 'मूरंग'), ('12', '06', 'SANGLA', 'सांगला'), ('12', '01', 'HANGRANG (ST)', 'हंगरंग'), ('19', '20', 'KOTGARH (ST)', 'उप तहसील कोटगढ़'), ('19', '13', 'KUPVI', 'कुपवी'), ('19', '06', 'KUMHARSAIN', 'कुमारसैन'), ('19', '11', 'KOTKHAI', 'कोटखाई'), ('19', '16', 'CHIRGAON', 'चड़गाँव'), ('19', '12', 'CHAUPAL', 'चौपाल'), ('19', '10', 'TIKKAR (ST)', 'टिक्कर'), ('19', '05', 'THEOG', 'ठियोग'), ('19', '17', 'DODRA KAWAR', 'डोडरा-क्वार'), ('19', '19', 'DEHA (ST)', 'देहा (उप तहसील)'), ('19', '18', 'DHAMI (ST)', 'धामी (उप तहसील)'), ('19', '07', 'NANKHARI', 'ननखड़ी'), ('19', '14', 'NERUA', 'नेरवा'), ('19', '08', 'RAMPUR', 'रामपुर'), ('19', '09', 'ROHRU', 'रोहड़ू'), ('19', '09', 'ROHRU', 'रोहड़ू')";
+
+            conn.Query<TehsilMaster>(jsonString);
+            return "success";
+        }
+    }
+}

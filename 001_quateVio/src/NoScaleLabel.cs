@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace quateVio
+{
+    public class NoScaleLabel:Label
+    {
+        public NoScaleLabel()
+        {
+        }
+    }
+}

@@ -1,0 +1,645 @@
+using RestSharp;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.SfDataGrid.XForms;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using quateVio.PopupPages;
+using quateVio.Resources;
+using quateVio.WebApi;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json;
+using quateVio.Models;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+
+namespace quateVio
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SearchJamabandiPage : ContentPage
+    {
+        private void saveselection()
+        {
+            
+            string queryfordelete;
+            if (reporttypeselected.Contains("Jamabandi"))
+            {
+                queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(editor_kkkvalues.Text) + "' and JamabandiType = '" + EscapeLiteral(optiontypeselected) + "'";
+            }
+            else
+            {
+                queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(Familyid) + "' and JamabandiType ='Family'";
+            }
+
+            
+            saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + queryfordelete);
+            HitServices hitservices = new HitServices();
+            SaveJamabandi saveJamabandilist = new SaveJamabandi();
+            string di = picker_district.Items[picker_district.SelectedIndex];
+            saveJamabandilist.DistrictCode = districtcode;
+            saveJamabandilist.DistrictName = di;
+            saveJamabandilist.TehsilCode = tehsilcode;
+            saveJamabandilist.TehsilName = editor_tehsil.Text;
+            saveJamabandilist.VillageCode = villagecode;
+            saveJamabandilist.VillageName = editor_Village.Text;
+            saveJamabandilist.Jyear = jamyear;
+            saveJamabandilist.searchedthroughpagename = searchedthroughpagename;
+            saveJamabandilist.searchedthroughreport = searchedthroughreporttype;
+            saveJamabandilist.searchedthroughoption = searchedthroughoptiontype;
+            if (reporttypeselected.Contains("Jamabandi"))
+            {
+                
+                saveJamabandilist.KhewatCode = khewatcode;
+                saveJamabandilist.KhatauniCode = khatonicode;
+                saveJamabandilist.KhasraCode = khasracode;
+                saveJamabandilist.KKKF = editor_kkkvalues.Text;
+                saveJamabandilist.JamabandiType = optiontypeselected;
+                
+                if(optiontypeselected.Equals("Khasra") && !string.IsNullOrEmpty(Preferences.Get("mapexistsornot", "")) && Preferences.Get("mapexistsornot", "").Contains("True")){
+                    
+                    saveJamabandilist.Mapexists = "Y";
+                    saveJamabandilist.mapimage = App.mapimagetosave;
+
+                    saveJamabandilist.mapstage = Preferences.Get("mapstage", "");
+                }
+                
+
+            }
+            else if (reporttypeselected.Contains("Shajra Nasab"))
+            {
+                
+                saveJamabandilist.KKKF = Familyid;
+                saveJamabandilist.JamabandiType = "Family";
+                saveJamabandilist.Family = Familyid;
+                saveJamabandilist.OwnerName = editor_shajravalues.Text;
+                
+            }
+
+
+
+
+
+            saveJamabandilist.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+            saveJamabandiDatabase.AddSaveJamabandi(saveJamabandilist);
+
+        }
+        private void saveselectiononlyforpdf()
+        {
+            string queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(editor_kkkvalues.Text) + "' and JamabandiType = '" + EscapeLiteral(optiontypeselected) + "'";
+            
+
+            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
+            SaveJamabandi saveJamabandi = new SaveJamabandi();
+            string di = picker_district.Items[picker_district.SelectedIndex];
+            saveJamabandi.DistrictCode = districtcode;
+            saveJamabandi.DistrictName = di;
+            saveJamabandi.TehsilCode = tehsilcode;
+            saveJamabandi.TehsilName = editor_tehsil.Text;
+            saveJamabandi.VillageCode = villagecode;
+            saveJamabandi.VillageName = editor_Village.Text;
+            saveJamabandi.Jyear = jamyear;
+            saveJamabandi.KhewatCode = khewatcode;
+            saveJamabandi.KhatauniCode = khatonicode;
+            saveJamabandi.KhasraCode = khasracode;
+            saveJamabandi.KKKF = editor_kkkvalues.Text;
+            saveJamabandi.JamabandiType = optiontypeselected;
+            saveJamabandi.searchedthroughpagename = searchedthroughpagename;
+            saveJamabandi.searchedthroughreport = searchedthroughreporttype;
+            saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
+            saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+            if (!saveJamabandilist.Any()) {
+                saveJamabandiDatabase.AddSaveJamabandi(saveJamabandi);
+            }
+
+
+            
+        }
+
+       
+        private void editor_shajravalues_Focused(object sender, FocusEventArgs e)
+        {
+            popupshajra.IsVisible = true;
+        }
+
+        private void editor_namebaseshajravalues_Focused(object sender, FocusEventArgs e)
+        {
+            popupnamebaseshajra.IsVisible = true;
+        }
+
+        private void SearchBar_namebaseshajra_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (!string.IsNullOrEmpty(SearchBar_namebaseshajra.Text))
+            {
+                Searchnamebaseshjaralistview.ItemsSource = ownerNameDatabase.GetOwnerNameCustom("Select * from OwnerName where  name like ?", new string[] { "%" + SearchBar_namebaseshajra.Text + "%" });
+            }
+            else
+            {
+                ownerNamelist = ownerNameDatabase.GetOwnerName("Select * from OwnerName order by name ASC").ToList();
+                Searchnamebaseshjaralistview.ItemsSource = ownerNamelist;
+            }
+        }
+
+        private void Searchnamebaseshjaralistview_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            popupkkkvalues.IsVisible = false;
+            optiontypeselected = "Name";
+            var name = e.Item as OwnerName;
+            editor_namebaseshajravalues.Text = name.name;
+            namebaseownername = editor_namebaseshajravalues.Text;
+            Familyid = name.family;
+            popupnamebaseshajra.IsVisible = false;
+            stack_namebasedbuttons.IsVisible = true;
+            btn_namejamabandi.BackgroundColor = Color.FromHex("#73DDE7");
+            btn_nameshajra.BackgroundColor = Color.FromHex("#ECEEEE");
+            btn_namejamabandi.TextColor = Color.White;
+            btn_nameshajra.TextColor = Color.Black;
+           
+            List<string> params1s = new List<string>();
+
+            ownerNamelist = ownerNameDatabase.GetOwnerNameCustom("Select khewats from ownername where name = ?", new string[] { namebaseownername }).ToList();
+
+            if (ownerNamelist.Any()) {
+                lbl_namebaseshajra.IsVisible = false;
+                string temparams = ownerNamelist.ElementAt(0).khewats;
+                if (temparams.Contains("X") || temparams.Contains("Not Defined"))
+                {
+                    picker_namebasejambandi.IsVisible = false;
+                    picker_namebasejambandi.SelectedIndex = -1;
+                    lbl_notanowner.IsVisible = true;
+                    stack_namebasedshajrabuttons.IsVisible = false;
+                    stack_dwnldbuttonsnamebased.IsVisible = false;
+                }
+                else {
+                    picker_namebasejambandi.IsVisible = true;
+                    picker_namebasejambandi.ItemsSource = ownerNamelist;
+                    lbl_notanowner.IsVisible = false;
+                    stack_dwnldbuttonsnamebased.IsVisible = true;
+                    string[] params3s = temparams.Split(',');
+                    if (params3s.Length > 1){
+                        for (int i = 0; i < params3s.Length; i++)
+                        {
+                            if (params3s[i].Contains("(") && params3s[i].Contains(")"))
+                            {
+                                params1s.Add(App.GetLabelByKey("khatauni") + params3s[i]);
+                            }
+                            else
+                            {
+                                params1s.Add(App.GetLabelByKey("khewat") + params3s[i]);
+                            }
+
+                        }
+                    }
+                    else {
+                        string temparams6 = params3s[0];
+                        if (temparams6.Contains("(") && temparams6.Contains(")")) {
+                            params1s.Add(App.GetLabelByKey("khatauni") + temparams6);
+                        }
+                        else
+                        {
+                            params1s.Add(App.GetLabelByKey("khewat") + temparams6);
+                        }
+                    }
+                    picker_namebasejambandi.ItemsSource = params1s;
+                    picker_namebasejambandi.ItemDisplayBinding = new Binding(".");
+                    picker_namebasejambandi.SelectedIndex = 0;
+                }
+            }
+            
+        }
+
+        private void btn_namejamabandi_Clicked(object sender, EventArgs e)
+        {
+            btn_namejamabandi.BackgroundColor = Color.FromHex("#73DDE7");
+            btn_nameshajra.BackgroundColor = Color.FromHex("#ECEEEE");
+            btn_namejamabandi.TextColor = Color.White;
+            btn_nameshajra.TextColor = Color.Black;
+
+
+            stack_namebasedshajrabuttons.IsVisible = false;
+            lbl_namebaseshajra.IsVisible = false;
+            if (picker_namebasejambandi.SelectedIndex != -1)
+            {
+                string selectename = picker_namebasejambandi.Items[picker_namebasejambandi.SelectedIndex].ToString();
+                if (selectename.Contains("X") || selectename.Contains("Not Defined"))
+                {
+                    picker_namebasejambandi.IsVisible = false;
+                    picker_namebasejambandi.SelectedIndex = -1;
+                    lbl_notanowner.IsVisible = true;
+                    stack_dwnldbuttonsnamebased.IsVisible = false;
+                    stack_savecriteria.IsVisible = false;
+                }
+                else {
+                    picker_namebasejambandi.IsVisible = true;
+                    lbl_notanowner.IsVisible = false;
+                    stack_dwnldbuttonsnamebased.IsVisible = true;
+                    stack_savecriteria.IsVisible = true;
+                }
+              
+            }
+            else {
+                stack_savecriteria.IsVisible = false;
+                picker_namebasejambandi.IsVisible = false;
+                lbl_notanowner.IsVisible = true;
+                stack_dwnldbuttonsnamebased.IsVisible = false;
+                
+            }
+
+
+        }
+
+        private void btn_nameshajra_Clicked(object sender, EventArgs e)
+        {
+            btn_namejamabandi.BackgroundColor = Color.FromHex("#ECEEEE");
+            btn_nameshajra.BackgroundColor = Color.FromHex("#73DDE7");
+            btn_namejamabandi.TextColor = Color.Black;
+            btn_nameshajra.TextColor = Color.White;
+            picker_namebasejambandi.IsVisible = false;
+            lbl_namebaseshajra.IsVisible = true;
+            lbl_namebaseshajra.Text = namebaseownername;
+            lbl_notanowner.IsVisible = false;
+            stack_dwnldbuttonsnamebased.IsVisible = false;
+            stack_namebasedshajrabuttons.IsVisible = true;
+            stack_savecriteria.IsVisible = true;
+
+            
+        }
+
+        private void picker_namebasejambandi_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            var genderPicker = sender as Picker;
+            String selectedValue_kkk;
+            if (picker_namebasejambandi.SelectedIndex != -1 ) {
+                selectedValue_kkk = genderPicker.SelectedItem.ToString();
+                if (selectedValue_kkk.Contains(App.GetLabelByKey("khewat")))
+                {
+                    khatonicode = "9999";
+                    khasracode = "9999";
+                    khewatcode = selectedValue_kkk.Replace(App.GetLabelByKey("khewat"), "").Trim();
+                    if (khewatcode.Contains("X") || khewatcode.Contains("Not Defined"))
+                    {
+                        lbl_notanowner.IsVisible = true;
+                        picker_namebasejambandi.IsVisible = false;
+                        stack_dwnldbuttonsnamebased.IsVisible = false;
+                        stack_savecriteria.IsVisible = false;
+                    }
+                    else
+                    {
+                        lbl_notanowner.IsVisible = false;
+                        picker_namebasejambandi.IsVisible = true;
+                        stack_dwnldbuttonsnamebased.IsVisible = true;
+                        stack_savecriteria.IsVisible = true;
+                        if (khewatcode.Contains("/")) {
+                            string banumber = khewatcode.Split('/')[0].Trim();
+                            khewatcode = khewatcode.Substring(khewatcode.IndexOf("/") + 1);
+                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(khewatcode.Trim());
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = khewatnumber.ToString();
+                        }
+                        else {
+                            khewatcode = khewatcode.Trim();
+                        }
+                    }
+                    
+                }
+                else
+                {
+                    optiontypeselected = "Khatauni";
+                    khatonicode = selectedValue_kkk.Replace(App.GetLabelByKey("khatauni"), "");
+                    khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
+                    khewatcode = "9999";
+                    khasracode = "9999";
+                }
+            }
+        }
+
+        private async void btn_downloadpdfnamebased_Clicked(object sender, EventArgs e)
+        {
+            ownerNamelist = ownerNameDatabase.GetOwnerNameCustom("Select khewats from ownername where name = ?", new string[] { namebaseownername }).ToList();
+
+            if (ownerNamelist.Any())
+            {
+                
+                string temparams = ownerNamelist.ElementAt(0).khewats;
+
+                string[] params3s = temparams.Split(',');
+                if (params3s.Length > 1)
+                {
+                    for (int i = 0; i < params3s.Length; i++)
+                    {
+                        if (params3s[i].Contains("("))
+                        {
+                            namebasejamabanditype = "Khatauni";
+                            khatonicode = params3s[i].Split('(', ')')[1].Trim() + "00";
+                            khewatcode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                        }
+                        else if (params3s[i].Contains("/"))
+                        {
+                            string banumber = params3s[i].Split('/')[0].Trim();
+                            params3s[i] = params3s[i].Substring(params3s[i].IndexOf("/") + 1);
+                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(params3s[i].Trim());
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = khewatnumber.ToString();
+                            khatonicode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = params3s[i].Replace(" ", "");
+                        }
+                        else
+                        {
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = params3s[i].Trim() + "00";
+                            khatonicode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = params3s[i].Replace(" ", "");
+                        }
+
+                    }
+                }
+                else
+                {
+                    string temparams6 = params3s[0];
+                    if (temparams6.Contains("("))
+                    {
+                        namebasejamabanditype = "Khatauni";
+                        khatonicode = params3s[0].Split('(', ')')[1].Trim() + "00";
+                        khewatcode = "9999";
+                        khasracode = "9999";
+                        namebasekkkfvalues = khatonicode.Replace("00", "");
+                    }
+                    else if (temparams6.Contains("/"))
+                    {
+                        string banumber = temparams6.Split('/')[0].Trim();
+                        temparams6 = temparams6.Substring(temparams6.IndexOf("/") + 1);
+                        int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(temparams6.Trim());
+                        namebasejamabanditype = "Khewat";
+                        khewatcode = khewatnumber.ToString();
+                        khatonicode = "9999";
+                        khasracode = "9999";
+                        namebasekkkfvalues = khewatcode;
+                    }
+                    else
+                    {
+                        namebasejamabanditype = "Khewat";
+                        khewatcode = temparams.Trim() + "00";
+                        khatonicode = "9999";
+                        khasracode = "9999";
+                        namebasekkkfvalues = khewatcode.Replace("00","");
+                    }
+
+                }
+            }
+
+            string queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(namebasekkkfvalues) + "' and JamabandiType = '" + EscapeLiteral(namebasejamabanditype) + "'";
+            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
+            
+            if (saveJamabandilist.Any())
+            {
+                stack_savecriteria.IsVisible = true;
+                string downloaddate = saveJamabandilist.ElementAt(0).PortDate;
+                var answer = await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("jamalredydown") + App.GetLabelByKey("on") + downloaddate + "." + App.GetLabelByKey("doyouwan"), App.GetLabelByKey("yes"), App.GetLabelByKey("no"));
+                if (answer == true)
+                {
+                    if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                    {
+                        clickedfrom = "P";                        
+                        string khatas = picker_namebasejambandi.SelectedItem.ToString().Trim();
+                        if (khatas.Contains(App.GetLabelByKey("khewat")))
+                        {
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = khatas.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
+                            khatonicode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                        }
+                        else
+                        {
+                            namebasejamabanditype = "Khatauni";
+                            khatonicode = khatas.Replace(App.GetLabelByKey("khatauni"), "").Trim();
+                            khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
+                            khewatcode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khatonicode.Replace("00","");
+                        }
+
+                        HitServices hitservices = new HitServices();
+                        Loading_activity.IsVisible = true;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
+                        int ownerdetails1 = await hitservices.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
+                        Loading_activity.IsVisible = false;
+                        if (ownerdetails1 == 200)
+                        {
+                            if (clickedfrom.Contains("V"))
+                            {
+                                await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, namebasekkkfvalues, namebasejamabanditype));
+                            }
+                        }
+                        else
+                        {
+                            await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("noservice"), App.GetLabelByKey("close"));
+                        }
+
+                        await hitservices.GetJamabandiPDFurl(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode);
+
+                    }
+                    else
+                    {
+                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
+
+                    }
+                }
+                
+            }
+            else
+            {
+                ownerNamelist = ownerNameDatabase.GetOwnerNameCustom("Select khewats from ownername where name = ?", new string[] { namebaseownername }).ToList();
+
+                if (ownerNamelist.Any())
+                {
+                    string temparams = ownerNamelist.ElementAt(0).khewats;
+                    
+                    string[] params3s = temparams.Split(',');
+                    if (params3s.Length > 1)
+                    {
+                        for (int i = 0; i < params3s.Length; i++)
+                        {
+                            if (params3s[i].Contains("("))
+                            {
+                                namebasejamabanditype = "Khatauni";
+                                khatonicode = params3s[i].Split('(', ')')[1].Trim() + "00";
+                                khewatcode = "9999";
+                                khasracode = "9999";
+                                namebasekkkfvalues = khatonicode.Replace("00", "");
+                            }
+                            else if (params3s[i].Contains("/"))
+                            {
+                                string banumber = params3s[i].Split('/')[0].Trim();
+                                params3s[i] = params3s[i].Substring(params3s[i].IndexOf("/") + 1);
+                                int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(params3s[i].Trim());
+                                namebasejamabanditype = "Khewat";
+                                khewatcode = khewatnumber.ToString();
+                                khatonicode = "9999";
+                                khasracode = "9999";
+                                namebasekkkfvalues = params3s[i].Replace(" ", "");
+                            }
+                            else
+                            {
+                                namebasejamabanditype = "Khewat";
+                                khewatcode = params3s[i].Trim() + "00";
+                                khatonicode = "9999";
+                                khasracode = "9999";
+                                namebasekkkfvalues = params3s[i].Replace(" ", "");
+                            }
+
+                            deletenamebasedjamabndikk(namebasekkkfvalues, namebasejamabanditype);
+                            saveselectionkhewatsnamebased(khewatcode, khatonicode, khasracode, namebasekkkfvalues, namebasejamabanditype);
+                            
+                        }
+                    }
+                    else
+                    {
+                        string temparams6 = params3s[0];
+                        if (temparams6.Contains("("))
+                        {
+                            namebasejamabanditype = "Khatauni";
+                            khatonicode = params3s[0].Split('(', ')')[1].Trim() + "00";
+                            khewatcode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                        }
+                        else if (temparams6.Contains("/"))
+                        {
+                            string banumber = temparams6.Split('/')[0].Trim();
+                            temparams6 = temparams6.Substring(temparams6.IndexOf("/") + 1);
+                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(temparams6.Trim());
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = khewatnumber.ToString();
+                            khatonicode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khewatcode;
+                        }
+                        else
+                        {
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = temparams.Trim() + "00";
+                            khatonicode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                        }
+
+                        deletenamebasedjamabndikk(namebasekkkfvalues, namebasejamabanditype);
+                        saveselectionkhewatsnamebased(khewatcode, khatonicode, khasracode, namebasekkkfvalues, namebasejamabanditype);
+                        
+                    }
+
+
+
+                    queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(Familyid) + "' and JamabandiType ='Family'";
+
+
+                    saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
+                    if (saveJamabandilist.Any()) {
+                        saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + queryfordelete);
+                    }
+                    
+                    SaveJamabandi saveJamabandi = new SaveJamabandi();
+                    string di = picker_district.Items[picker_district.SelectedIndex];
+                    saveJamabandi.DistrictCode = districtcode;
+                    saveJamabandi.DistrictName = di;
+                    saveJamabandi.TehsilCode = tehsilcode;
+                    saveJamabandi.TehsilName = editor_tehsil.Text;
+                    saveJamabandi.VillageCode = villagecode;
+                    saveJamabandi.VillageName = editor_Village.Text;
+                    saveJamabandi.Jyear = jamyear;
+                    saveJamabandi.KKKF = Familyid;
+                    saveJamabandi.JamabandiType = "Family";
+                    saveJamabandi.Family = Familyid;
+                    
+                    saveJamabandi.OwnerName = editor_namebaseshajravalues.Text;
+                    saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+                    saveJamabandi.searchedthroughpagename = searchedthroughpagename;
+                    saveJamabandi.searchedthroughreport = searchedthroughreporttype;
+                    saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
+                    saveJamabandiDatabase.AddSaveJamabandi(saveJamabandi);
+                    
+
+
+
+
+
+                    if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                    {
+                        clickedfrom = "P";
+                        string kk00s = picker_namebasejambandi.SelectedItem.ToString().Trim();
+                        
+                        if (kk00s.Contains(App.GetLabelByKey("khewat")))
+                        {
+                            namebasejamabanditype = "Khewat";
+                            khewatcode = kk00s.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
+                            khatonicode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                        }
+                        else
+                        {
+                            namebasejamabanditype = "Khatauni";
+                            khatonicode = kk00s.Replace(App.GetLabelByKey("khatauni"), "").Trim();
+                            khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
+                            khewatcode = "9999";
+                            khasracode = "9999";
+                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                        }
+
+                        HitServices hitservices = new HitServices();
+                        Loading_activity.IsVisible = true;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
+                        int ownerdetails1 = await hitservices.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
+                        Loading_activity.IsVisible = false;
+                        if (ownerdetails1 == 200)
+                        {
+                            if (clickedfrom.Contains("V"))
+                            {
+                                await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, namebasekkkfvalues, namebasejamabanditype));
+                            }
+                        }
+                        else
+                        {
+                            await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("noservice"), App.GetLabelByKey("close"));
+                        }
+
+                        await hitservices.GetJamabandiPDFurl(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode);
+
+                    }
+                    else
+                    {
+                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
+
+                    }
+                }
+            }
+
+
+
+
+
+        }
+
+        private void deletenamebasedjamabndikk(string kkk,string jamtype) {
+            string queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(kkk) + "' and JamabandiType = '" + EscapeLiteral(jamtype) + "' and Family ='" + EscapeLiteral(Familyid) + "'";
+
+            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
+            if (saveJamabandilist.Any()) {
+                saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + queryfordelete);
+            }   
+        }
+
+        private static string EscapeLiteral(object value)
+        {
+            return (Convert.ToString(value) ?? string.Empty).Replace("'", "''");
+        }
+    }
+}
