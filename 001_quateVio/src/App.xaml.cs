@@ -246,7 +246,7 @@ namespace quateVio
                 {
                         platform = "I";
                 }
-                var response = await httpClient.GetAsync("https://appversions.example/MyDiary/MobileAppVersions.svc/GetAppVersion?&Platform="+platform+"&packageid="+AppInfo.PackageName);
+                var response = await httpClient.GetAsync(Helpers.Constants.AppVersionUrl + "?&Platform="+platform+"&packageid="+AppInfo.PackageName);
                     var inredit = await response.Content.ReadAsStringAsync();
                     JObject parsed = JObject.Parse(inredit);
                 // Goes on only when the status is 200 and the body holds version details, which

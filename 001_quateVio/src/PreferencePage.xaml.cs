@@ -55,6 +55,7 @@ namespace quateVio
 
                 HitServices service = new HitServices();
                 int result = await service.UpdateDistrict();
+                await service.UpdateTehsil();
 
                 Loading_activity.IsVisible = false;
 

@@ -3,6 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
 using static Xamarin.Forms.PlatformConfiguration.AndroidSpecific.TabbedPage;
 
 namespace quateVio

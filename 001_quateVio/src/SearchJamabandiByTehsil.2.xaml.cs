@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace quateVio
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchJamabandiByTehsil : ContentPage
     {
         private static string EscapeSql(string value)
@@ -67,6 +66,15 @@ namespace quateVio
                 jamabandiyear = jamabandiYearMasterslist.ElementAt(picker_jyear.SelectedIndex).jyear;
 
             }
+        }
+
+        private void ToolbarItem_Clicked(object sender, EventArgs e)
+        {
+            Application.Current.MainPage = new NavigationPage(new MainPage())
+            {
+                BarBackgroundColor = Color.FromHex("#598cc3"),
+                BarTextColor = Color.WhiteSmoke
+            };
         }
 
         private void popuptehsilCancel_Clicked(object sender, EventArgs e)
@@ -607,7 +615,7 @@ namespace quateVio
                         khewatcode = last.ToString();
                         khatonicode = "9999";
                         khasracode = "9999";
-                        kkkf = key1List[i].Replace(" ","");
+                        kkkf = last.ToString();
                     }
                     else
                     {

@@ -1,16 +1,28 @@
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace quateVio
 {
 
     public partial class SearchJamabandiByTehsil : ContentPage
     {
+        private StackLayout Custom_Navigation;
+        private NoScaleLabel lbl_title, lbl_subtitle;
+        private Label lbl_searchbytehsil, lbl_searchbytehsil1, lblDistrict, lblTehsil, lbl_villagee, lbl_jyear, lbl_name, lbl_searchfrom, lbl_Villagelist, lbl_Yearlist, lbl_Names, lbl_Khewats, lbl_footer, lbl_popuptehsil, lbl_popupvillage, lbl_PleaseWait;
+        private Picker picker_district, picker_jyear;
+        private Editor editor_tehsil, editor_Village;
+        private Entry entry_name;
+        private RadioButton rb_start, rb_end, rb_anywhere;
+        private Button btn_searchbyname, popuptehsilCancel, popupvillageCancel, btn_savecriteria, popupkhewatkhatauniCancel;
+        private Grid grid_labels;
+        private ListView listview_namelist, SearchTehsilList, SearchVillageList, listview_khewatkhatauni;
+        private SearchBar SearchBar_tehsil, SearchBar_Village;
+        private ContentView popuptehsil, popupvillage, popupkhewatkhatauni, Loading_activity;
+
         private void InitializeComponent()
         {
             if (Device.RuntimePlatform == Device.iOS)
             {
-                On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
+                Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
             }
             Custom_Navigation = new StackLayout { StyleId = "Custom_Navigation" };
             Custom_Navigation.Orientation = StackOrientation.Horizontal;
@@ -307,12 +319,7 @@ namespace quateVio
             stackLayout_main.Children.Add(grid_labels);
 
             listview_namelist = new ListView { StyleId = "listview_namelist" };
-            DataTemplate ProjectDetailTemplate = new DataTemplate
-            (() =>
-            {
-                ListView listView = this.listview_namelist;
-                return new ViewCells.SearchJamabandiName(listView, this);
-            });
+            DataTemplate ProjectDetailTemplate = CreateNameListItemTemplate();
 
             listview_namelist.HasUnevenRows = true;
             listview_namelist.SeparatorColor = Color.Navy;
@@ -405,12 +412,7 @@ namespace quateVio
             SearchTehsilList.SeparatorColor = Color.Navy;
             SearchTehsilList.ItemTapped += SearchTehsilList_ItemTapped;
             SearchTehsilList.BackgroundColor = Color.White;
-            DataTemplate SearchKeyWordList = new DataTemplate
-            (() =>
-            {
-                ListView listView = this.SearchTehsilList;
-                return new ViewCells.SearchTehsillList(listView, this);
-            });
+            DataTemplate SearchKeyWordList = new DataTemplate(new TehsilCellTemplate().LoadDataTemplate);
             SearchTehsilList.ItemTemplate = SearchKeyWordList;
             popuptehsil_StackLayout_Items.Children.Add(SearchTehsilList);
 
@@ -482,12 +484,7 @@ namespace quateVio
             SearchVillageList.SeparatorColor = Color.Navy;
             SearchVillageList.ItemTapped += SearchVillageList_ItemTapped;
             SearchVillageList.BackgroundColor = Color.White;
-            DataTemplate SearchVillagepopupList = new DataTemplate
-            (() =>
-            {
-                ListView listView = this.SearchVillageList;
-                return new ViewCells.SearchVillageList(listView, this);
-            });
+            DataTemplate SearchVillagepopupList = new DataTemplate(new VillageCellTemplate { root = this }.LoadDataTemplate);
             SearchVillageList.ItemTemplate = SearchVillagepopupList;
             popupvillage_StackLayout_Items.Children.Add(SearchVillageList);
 
@@ -520,12 +517,7 @@ namespace quateVio
             listview_khewatkhatauni.SeparatorColor = Color.Navy;
             listview_khewatkhatauni.VerticalOptions = LayoutOptions.CenterAndExpand;
             listview_khewatkhatauni.BackgroundColor = Color.White;
-            DataTemplate khewatkhatauniList = new DataTemplate
-            (() =>
-            {
-                ListView listView = this.listview_khewatkhatauni;
-                return new ViewCells.SearchJamabandiName(listView, this);
-            });
+            DataTemplate khewatkhatauniList = new DataTemplate(new KhewatCellTemplate { root = this }.LoadDataTemplate);
             listview_khewatkhatauni.ItemTemplate = khewatkhatauniList;
             popupkhewatkhatauni_StackLayout_Items.Children.Add(listview_khewatkhatauni);
 

@@ -1,6 +1,3 @@
-using GormsPunAPI;
-using Landaria_Multipurpose_Survey_App.Model;
-using Plugin.Connectivity;
 using RestSharp;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
@@ -9,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace quateVio
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchJamabandiByTehsil : ContentPage
     {
         private sealed class TehsilCellTemplate

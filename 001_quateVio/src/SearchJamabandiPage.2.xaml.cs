@@ -4,7 +4,6 @@ using quateVio.WebApi;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using quateVio.Classes;
 using quateVio.Models;
 using Xamarin.Essentials;
 

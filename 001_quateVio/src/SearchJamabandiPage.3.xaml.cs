@@ -1,11 +1,7 @@
 using RestSharp;
-using Rg.Plugins.Popup.Services;
-using Syncfusion.SfDataGrid.XForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using quateVio.PopupPages;
-using quateVio.Resources;
 using quateVio.WebApi;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -9,7 +9,6 @@ using SQLite;
 using quateVio.Models;
 using quateVio.WebApi;
 using Xamarin.Essentials;
-using quateVio.Resources.Language;
 
 
 namespace quateVio

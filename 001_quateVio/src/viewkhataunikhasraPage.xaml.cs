@@ -72,7 +72,7 @@ namespace quateVio
                 " and " + where + " " +
                 " UNION ALL select '--------',  '-----------------' , '-----------------------' " +
                 " UNION ALL select namchah, totalkh , totalrkh   FROM ViewKhasra " +
-                " where  (length(totalkh) > 0 or length(totalrkh) >0) and  khatoni='" + sqlvalue(khatoni) + "'";
+                " where  (length(totalkh) > 0 or length(totalrkh) >0) and  khatoni='" + sqlvalue(khatoni) + "' and " + where;
             viewKhasralist = viewkhasraDatabase.GetViewKhasra(query).ToList();
             newviewkhsralist = new List<ViewKhasra>();
             for (int i = 0; i < viewKhasralist.Count(); i++)

@@ -36,7 +36,7 @@ namespace quateVio.Models
 
 
 
-        public IEnumerable<OwnerName> GetOwnerNameCustom(string Querryhere, string[] array)
+        public IEnumerable<OwnerName> GetOwnerNameCustom(string Querryhere, params string[] array)
         {
 
             return (from t in conn.Query<OwnerName>(Querryhere, array)

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace quateVio.Models
+{
+    public class CustomWebView : WebView
+    {
+    }
+}
