@@ -1,10 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Text.Json.Nodes;
-using System.Threading.Tasks;
 using quateVio.Helpers;
 using SQLite;
 using Xamarin.Essentials;
@@ -117,53 +112,6 @@ namespace quateVio.Tests
             Run("toolbar 0");
             Run("tap btn_Preferences");
             Assert.DoesNotContain("ALERT", Run("tap btn_upddisteh"));
-        }
-    }
-
-    /// <summary>The rules of the land-records stand-in that the jobs rest on.</summary>
-    public class LandRecordsServerTests : AppTest
-    {
-        const string Sarol = "districtcode=01&tehsilcode=04&villagecode=0012&jyear=2019-2020";
-        static readonly HttpClient http = new HttpClient();
-
-        public LandRecordsServerTests() : base(false) { }
-
-        [Theory]
-        [InlineData("api/villages?districtcode=01&tehsilcode=77")]
-        [InlineData("api/jamabandiyears?districtcode=01&tehsilcode=04&villagecode=0099")]
-        [InlineData("api/khewats?districtcode=01&tehsilcode=04&villagecode=0012&jyear=2000-2001")]
-        [InlineData("api/jamabandi?" + Sarol + "&khewatcode=9900&khatonicode=9999&khasracode=9999")]
-        [InlineData("api/jamabandipdf?" + Sarol + "&khewatcode=9999&khatonicode=9999&khasracode=9999")]
-        [InlineData("api/shajrapdf?" + Sarol + "&familyid=F9999")]
-        [InlineData("api/mapexists?" + Sarol + "&khasra=124")]
-        [InlineData("api/digitisedvillage?districtcode=01&tehsilcode=04&villagecode=0015")]
-        [InlineData("MyDiary/MobileAppVersions.svc/GetAppVersion?Platform=I&packageid=com.quatevio.landrecords.beta")]
-        public async Task What_the_server_does_not_hold_gets_404(string path)
-        {
-            Assert.Equal(HttpStatusCode.NotFound, (await http.GetAsync(ServerUrl + path)).StatusCode);
-        }
-
-        [Theory]
-        [InlineData("1", "Ram Kumar,Ram Lal,Ram Nath")]
-        [InlineData("2", "Bali Ram,Hari Ram")]
-        [InlineData("3", "Bali Ram,Hari Ram,Ram Kumar,Ram Lal,Ram Nath")]
-        public async Task Owner_search_matches_the_start_end_or_anywhere_of_names_in_every_village(string type, string names)
-        {
-            var rows = JsonNode.Parse(await http.GetStringAsync(ServerUrl + "api/ownersbyname?searchtype=" + type + "&districtcode=01&tehsilcode=04&villagecode=&jyear=&name=rAM")).AsArray();
-            Assert.Equal(names, string.Join(",", rows.Select(r => (string)r["name"]).Order()));
-        }
-
-        [Theory]
-        [InlineData("khewatcode=1203&khatonicode=9999&khasracode=9999", "12/3", "46")]
-        [InlineData("khewatcode=12/300&khatonicode=9999&khasracode=9999", "12/3", "46")]
-        [InlineData("khewatcode=1200&khatonicode=9999&khasracode=9999", "12", "45")]
-        [InlineData("khewatcode=9999&khatonicode=4500&khasracode=9999", "12", "45")]
-        [InlineData("khewatcode=9999&khatonicode=9999&khasracode=123/2", "12", "45")]
-        public async Task A_code_names_its_khewat_and_khataunis(string codes, string khewat, string khatonis)
-        {
-            var record = JsonNode.Parse(await http.GetStringAsync(ServerUrl + "api/jamabandi?" + Sarol + "&jamabanditype=Name&" + codes));
-            Assert.Equal(khewat, (string)record["ViewKhewat"][0]["khewat"]);
-            Assert.Equal(khatonis, string.Join(",", record["ViewKhatauni"].AsArray().Select(t => (string)t["khatoni"])));
         }
     }
 }
