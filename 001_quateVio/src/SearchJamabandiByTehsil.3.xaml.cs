@@ -484,7 +484,7 @@ namespace quateVio
             SearchVillageList.SeparatorColor = Color.Navy;
             SearchVillageList.ItemTapped += SearchVillageList_ItemTapped;
             SearchVillageList.BackgroundColor = Color.White;
-            DataTemplate SearchVillagepopupList = new DataTemplate(new VillageCellTemplate { root = this }.LoadDataTemplate);
+            DataTemplate SearchVillagepopupList = new DataTemplate(new VillageCellTemplate().LoadDataTemplate);
             SearchVillageList.ItemTemplate = SearchVillagepopupList;
             popupvillage_StackLayout_Items.Children.Add(SearchVillageList);
 

@@ -146,11 +146,11 @@ namespace quateVio
                 editor_tehsil.Text = "";
                 if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
-                    tehsilMasterslist = tehsilMasterDatabase.GetTehsilMaster("Select districtcode,tehsilcode,tehsilNameEng as tehsilName from TehsilMaster where districtcode ='" + districtcode + "' order by tehsilNameEng ASC").ToList();
+                    tehsilMasterslist = tehsilMasterDatabase.GetTehsilMasterCustom("Select districtcode,tehsilcode,tehsilNameEng as tehsilName from TehsilMaster where districtcode = ? order by tehsilNameEng ASC", new string[] { districtcode }).ToList();
                 }
                 else
                 {
-                    tehsilMasterslist = tehsilMasterDatabase.GetTehsilMaster("Select districtcode,tehsilcode,tehsilNameLocal as tehsilName from TehsilMaster where districtcode ='" + districtcode + "' order by tehsilNameLocal ASC").ToList();
+                    tehsilMasterslist = tehsilMasterDatabase.GetTehsilMasterCustom("Select districtcode,tehsilcode,tehsilNameLocal as tehsilName from TehsilMaster where districtcode = ? order by tehsilNameLocal ASC", new string[] { districtcode }).ToList();
                 }
                 editor_tehsil.Focus();
                 editor_Village.Text = "";

@@ -196,6 +196,24 @@ namespace quateVio.Tests
         }
 
         [Fact]
+        public void A_khasra_without_a_map_is_not_saved_with_the_map_viewed_before()
+        {
+            OpenSarol();
+            PickNumber(2, 0);
+            Run("tap btn_viewmap");
+            Run("back");
+            Run("focus editor_kkkvalues");
+            Run("row SearchkkkList 1");
+            Run("tap btn_viewjamabandi");
+            Run("back");
+            Run("toolbar 0");
+            Run("tap btn_savedrecords");
+            var saved = Run("row listView_saveddetails 0").Split('\n');
+            Assert.Contains(saved, l => l.StartsWith("listView_jamabandidetails#0 Khasra 123/2") && l.Contains("lbl_map=Map"));
+            Assert.Contains(saved, l => l.StartsWith("listView_jamabandidetails#1 Khasra 124") && !l.Contains("lbl_map"));
+        }
+
+        [Fact]
         public void An_owner_of_no_khewat_gets_no_jamabandi_buttons()
         {
             OpenSarol();

@@ -145,13 +145,18 @@ namespace quateVio.WebApi
 
         /// <summary>
         /// Replaces only this record's rows (the key of the last argument and jamabanditype), since
-        /// saved records read the others offline.
+        /// saved records read the others offline. For a khasra it also asks for its map, since the pages
+        /// save a khasra with the map that mapexistsornot and App.mapimagetosave hold.
         /// </summary>
-        public Task<int> GetViewJamabandi(string districtcode, string tehsilcode, string villagecode, string jamyear, string jamabanditype, string khewatcode, string khatonicode, string khasracode, string kkkf)
+        public async Task<int> GetViewJamabandi(string districtcode, string tehsilcode, string villagecode, string jamyear, string jamabanditype, string khewatcode, string khatonicode, string khasracode, string kkkf)
         {
-            return Fetch(body =>
+            int result = await Fetch(body =>
             {
                 JObject record = JObject.Parse(body);
+                if (!record["ViewJamabandi"].Any())
+                {
+                    return 404;
+                }
                 JObject key = JObject.FromObject(new { DistrictCode = districtcode, TehsilCode = tehsilcode, VillageCode = villagecode, Jyear = jamyear, KKKF = kkkf, JamabandiType = jamabanditype });
                 foreach (JObject row in record.Properties().SelectMany(p => p.Value.Children<JObject>()))
                 {
@@ -170,8 +175,13 @@ namespace quateVio.WebApi
                 record["ViewKhewat"].ToObject<List<ViewKhewat>>().ForEach(r => viewKhewatDatabase.AddViewKhewat(r));
                 record["ViewKhatauni"].ToObject<List<ViewKhatauni>>().ForEach(r => viewKhatauniDatabase.AddViewKhatauni(r));
                 record["ViewKhasra"].ToObject<List<ViewKhasra>>().ForEach(r => viewKhasraDatabase.AddViewKhasra(r));
-                return record["ViewJamabandi"].Any() ? 200 : 404;
+                return 200;
             }, "api/jamabandi", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear, "jamabanditype", jamabanditype, "khewatcode", khewatcode, "khatonicode", khatonicode, "khasracode", khasracode);
+            if (result == 200 && jamabanditype == "Khasra")
+            {
+                await Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, kkkf);
+            }
+            return result;
         }
 
         public Task<string> GetJamabandiPDFurl(string districtcode, string tehsilcode, string villagecode, string jamyear, string jamabanditype, string khewatcode, string khatonicode, string khasracode)
