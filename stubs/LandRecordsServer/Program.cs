@@ -1,7 +1,6 @@
 // Stand-in for the land-records web service and the app-version service that quateVio calls:
 // one endpoint per HitServices call plus App.update's version check, every answer computed from data.json.
 using System.Globalization;
-using System.IO.Compression;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -22,7 +21,8 @@ namespace LandRecordsServer
     {
         static JsonNode data;
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        static readonly byte[] png = Png(160, 120);
+        // A blank light-grey PNG, the map placeholder.
+        static readonly byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAABAAAAAMCAAAAABOjGJdAAAAD0lEQVR42mN4jQYYhq4AAD5msEGNCLebAAAAAElFTkSuQmCC");
 
         public static WebApplication Start(string url)
         {
@@ -33,8 +33,7 @@ namespace LandRecordsServer
             var app = builder.Build();
 
             app.MapGet("/api/districts", () => Json(Rows("districts").Select(r => new { districtcode = r[0], districtNameEng = r[1], districtNameLocal = r[2] })));
-            app.MapGet("/api/tehsils", (HttpRequest q) => Json(Rows("tehsils").Where(r => Q(q, "districtcode") == "" || r[0] == Q(q, "districtcode"))
-                .Select(r => new { districtcode = r[0], tehsilcode = r[1], tehsilNameEng = r[2], tehsilNameLocal = r[3] })));
+            app.MapGet("/api/tehsils", () => Json(Rows("tehsils").Select(r => new { districtcode = r[0], tehsilcode = r[1], tehsilNameEng = r[2], tehsilNameLocal = r[3] })));
             app.MapGet("/api/villages", (HttpRequest q) =>
             {
                 string d = Q(q, "districtcode"), t = Q(q, "tehsilcode");
@@ -182,28 +181,5 @@ namespace LandRecordsServer
             return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
-        // A blank light-grey greyscale PNG, the map placeholder.
-        static byte[] Png(int w, int h)
-        {
-            var raw = new byte[(w + 1) * h];
-            for (int i = 0; i < raw.Length; i++) raw[i] = (byte)(i % (w + 1) == 0 ? 0 : 235);
-            var z = new MemoryStream();
-            using (var deflate = new ZLibStream(z, CompressionLevel.Optimal, true)) deflate.Write(raw);
-            var file = new MemoryStream();
-            file.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            void Chunk(string type, byte[] body)
-            {
-                var b = Encoding.ASCII.GetBytes(type).Concat(body).ToArray();
-                uint crc = ~0u;
-                foreach (var x in b) { crc ^= x; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1)); }
-                file.Write(BigEndian(body.Length)); file.Write(b); file.Write(BigEndian((int)~crc));
-            }
-            Chunk("IHDR", BigEndian(w).Concat(BigEndian(h)).Concat(new byte[] { 8, 0, 0, 0, 0 }).ToArray());
-            Chunk("IDAT", z.ToArray());
-            Chunk("IEND", new byte[0]);
-            return file.ToArray();
-        }
-
-        static byte[] BigEndian(int v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
     }
 }

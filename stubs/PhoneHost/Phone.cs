@@ -115,9 +115,9 @@ namespace PhoneHost
                 bool busy = active || ThreadPool.PendingWorkItemCount > 0 || done != work;
                 work = done;
                 if (active) lastActive = clock.Elapsed;
-                int running;
-                lock (dialogs) running = Volatile.Read(ref ui.Context.Operations) - dialogs.Count - abandoned;
-                if (running < 0) { abandoned += running; running = 0; }
+                int running, ops = Volatile.Read(ref ui.Context.Operations);
+                if (ops < abandoned) abandoned = ops;
+                lock (dialogs) running = Math.Max(0, ops - dialogs.Count - abandoned);
                 if (running > 0 && !busy && clock.Elapsed - lastActive > TimeSpan.FromSeconds(10))
                 {
                     Event("STILL RUNNING " + running + " handler(s) waiting on something");

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -102,7 +101,7 @@ namespace PhoneHost
         public string GetHash(string input) => GetMD5Hash(input);
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
         public Color GetNamedColor(string name) => Color.Default;
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
         public void OpenUriAction(Uri uri) => Phone.Event("OPEN " + uri);
         public void QuitApplication() => Phone.Event("EXIT");

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
+    public enum NetworkAccess { None = 1, Internet = 4 }
 
     public static class Connectivity
     {
@@ -36,7 +36,6 @@ namespace Xamarin.Essentials
     public class ShareTextRequest
     {
         public string Title { get; set; }
-        public string Text { get; set; }
         public string Uri { get; set; }
     }
 

@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Linq;
 using System.Reflection;
 using PhoneHost;
 using quateVio.Helpers;
@@ -19,15 +18,9 @@ namespace quateVio.Tests
     /// </summary>
     public abstract class AppTest : IDisposable
     {
-        static readonly Lazy<string> server = new Lazy<string>(() =>
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            LandRecordsServer.Server.Start(url);
-            return url + "/";
-        });
+        static readonly Lazy<string> server = new Lazy<string>(() => LandRecordsServer.Server.Start("http://127.0.0.1:0").Urls.First() + "/");
+        // Lines the phone prints when a command did not do what a user's touch would.
+        static readonly string[] faults = { "CRASH ", "STILL RUNNING ", "BLOCKED ", "CANNOT USE ", "NOT FOUND ", "NOTHING TO TAP ", "NOT INPUT ", "UNKNOWN COMMAND " };
 
         protected readonly Phone Phone = new Phone();
         protected readonly string DataDir = Directory.CreateTempSubdirectory("quatevio-").FullName;
@@ -41,12 +34,18 @@ namespace quateVio.Tests
             Constants.AppVersionUrl = ServerUrl + "MyDiary/MobileAppVersions.svc/GetAppVersion";
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             VersionTracking.CurrentVersion = "1.1";
+            AppInfo.PackageName = "com.quatevio.landrecords";
             ((IDictionary)typeof(Preferences).GetField("values", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             if (start) Phone.Start();
         }
 
         /// <summary>Runs one PhoneHost command and returns the screen after it (plus ALERT/SHEET/OPEN/SHARE/NOT FOUND lines).</summary>
-        protected string Run(string command) => Phone.Run(command);
+        protected string Run(string command)
+        {
+            var screen = Phone.Run(command);
+            Assert.DoesNotContain(screen.Split('\n'), line => faults.Any(line.StartsWith));
+            return screen;
+        }
 
         public void Dispose()
         {

@@ -1,4 +1,5 @@
-using System.Threading;
+using System.IO;
+using SQLite;
 using quateVio.Helpers;
 using Xunit;
 
@@ -68,13 +69,12 @@ namespace quateVio.Tests
             Run("toolbar 0");
             Run("tap btn_savedrecords");
             Run("row listView_saveddetails 1");
-            var asked = Run("rowtap listView_jamabandidetails 0 img_view");
-            Assert.Contains("[View Saved|Download Again]", asked);
-            Thread.Sleep(1100);
+            using (var db = new SQLiteConnection(Path.Combine(DataDir, "quateVio.db3")))
+                db.Execute("update savejamabandi set PortDate = ?", "01-01-2000 00:00:00");
+            Assert.Contains("downloaded 01-01-2000 00:00:00 . Do you want to view the saved copy or download it again? [View Saved|Download Again]", Run("rowtap listView_jamabandidetails 0 img_view"));
             Assert.Contains("listView_khewat#0 12", Run("answer Download Again"));
             Run("back");
-            var again = Run("rowtap listView_jamabandidetails 0 img_view");
-            Assert.DoesNotContain(asked.Substring(asked.IndexOf("ALERT")), again);
+            Assert.DoesNotContain("01-01-2000", Run("rowtap listView_jamabandidetails 0 img_view"));
             Run("answer View Saved");
             Run("back");
             Assert.Contains("khewatcode=1200&", Run("rowtap listView_jamabandidetails 0 img_pdf"));

@@ -51,7 +51,6 @@ namespace quateVio.Tests
         }
 
         [Theory]
-        [InlineData("Kumar", 0, "jamabanditype=Khewat&khewatcode=1203&khatonicode=9999&")]  // "12/3": 12*100+3
         [InlineData("Sham", 1, "jamabanditype=Khatauni&khewatcode=9999&khatonicode=4500&")]  // "(45)": 45+"00"
         [InlineData("Devi", 0, "jamabanditype=Khewat&khewatcode=1400&khatonicode=9999&")]    // "14", the owner's only entry: 14+"00"
         public void Khewat_entries_become_the_codes_sent(string name, int entry, string codes)

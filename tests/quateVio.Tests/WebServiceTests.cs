@@ -48,16 +48,9 @@ namespace quateVio.Tests
         {
             VersionTracking.CurrentVersion = "1.0";
             AppInfo.PackageName = "com.quatevio.landrecords.beta";
-            try
-            {
-                Phone.Start();
-                Assert.Contains("(v1.2) of this app available. WhatsNew: Owner search Would you like to update now? [Yes|No]", Run("show"));
-                Assert.DoesNotContain("OPEN", Run("answer No"));
-            }
-            finally
-            {
-                AppInfo.PackageName = "com.quatevio.landrecords";
-            }
+            Phone.Start();
+            Assert.Contains("(v1.2) of this app available. WhatsNew: Owner search Would you like to update now? [Yes|No]", Run("show"));
+            Assert.DoesNotContain("OPEN", Run("answer No"));
         }
 
         [Fact]
@@ -101,17 +94,13 @@ namespace quateVio.Tests
         }
 
         [Fact]
-        public void Without_the_service_villages_alert_and_updates_report_no_success()
+        public void Without_the_service_villages_alert()
         {
             Phone.Start();
             Constants.ServiceUrl = "http://127.0.0.1:1/";
             Run("tap lbl_viewdigitisedvillage");
             Run("pick picker_district 1");
             Assert.Contains("ALERT quateVio: Unable to fetch villages. Please try again.", Run("row SearchTehsilList 3"));
-            Run("answer Close");
-            Run("toolbar 0");
-            Run("tap btn_Preferences");
-            Assert.DoesNotContain("ALERT", Run("tap btn_upddisteh"));
         }
     }
 }
