@@ -47,6 +47,17 @@ namespace quateVio.Tests
             return screen;
         }
 
+        /// <summary>Home's first entry, then CHAMBA / CHAMBA / Sarol; the newest year gets selected.</summary>
+        protected void OpenSarol()
+        {
+            Run("tap btn_search");
+            Run("pick picker_district 1");
+            Run("type SearchBar_tehsil CHA");
+            Run("row SearchTehsilList 0");
+            Run("type SearchBar_Village Sar");
+            Run("row SearchVillageList 0");
+        }
+
         public void Dispose()
         {
             try { Directory.Delete(DataDir, true); } catch (IOException) { }

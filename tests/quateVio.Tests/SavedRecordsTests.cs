@@ -10,11 +10,7 @@ namespace quateVio.Tests
         // Search page, village Sarol 2019-2020: report type 0 Jamabandi / 1 Shajra Nasab.
         void OpenSarol(int report)
         {
-            Run("tap btn_search");
-            Run("pick picker_district 1");
-            Run("type SearchBar_tehsil CHAM");
-            Run("row SearchTehsilList 0");
-            Run("row SearchVillageList 1");
+            OpenSarol();
             Run("pick picker_reporttype " + report);
         }
 

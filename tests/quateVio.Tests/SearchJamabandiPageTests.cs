@@ -8,17 +8,6 @@ namespace quateVio.Tests
 {
     public class SearchJamabandiPageTests : AppTest
     {
-        // Home's first entry, then CHAMBA / CHAMBA / Sarol; the newest year gets selected.
-        void OpenSarol()
-        {
-            Run("tap btn_search");
-            Run("pick picker_district 1");
-            Run("type SearchBar_tehsil CHA");
-            Run("row SearchTehsilList 0");
-            Run("type SearchBar_Village Sar");
-            Run("row SearchVillageList 0");
-        }
-
         // Report Jamabandi, option 0 Khewat / 1 Khatauni / 2 Khasra, then row `row` of the numbers.
         string PickNumber(int option, int row)
         {
