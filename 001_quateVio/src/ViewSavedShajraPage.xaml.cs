@@ -197,7 +197,7 @@ namespace quateVio
                 {
                     
                     lbl_namebasesearch.IsVisible = true;
-                    frame_searchBar_shajra.IsVisible = false;
+                    frame_searchBar_shajra.IsVisible = true;
                     listView_shajradetails.IsVisible = false;
 
                 }

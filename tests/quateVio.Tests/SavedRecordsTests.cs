@@ -104,6 +104,10 @@ namespace quateVio.Tests
             Run("toolbar 0");
             Run("tap btn_savedrecords");
             Assert.Contains("listView_shajradetails#1 Devi Singh", Run("row listView_saveddetails 0"));
+            var none = Run("type searchBar_shajra Nobody");
+            Assert.Contains("searchBar_shajra SearchBar: Nobody", none);
+            Assert.DoesNotContain("listView_shajradetails#", none);
+            Assert.Contains("listView_shajradetails#1 Devi Singh", Run("type searchBar_shajra "));
             var found = Run("type searchBar_shajra Devi");
             Assert.Contains("listView_shajradetails#0 Devi Singh", found);
             Assert.DoesNotContain("Ram Lal", found);

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using quateVio.Helpers;
 using quateVio.Models;
 using RestSharp;
+using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,7 +28,10 @@ namespace quateVio.WebApi
                 DistrictMasterDatabase districtMasterDatabase = new DistrictMasterDatabase();
                 List<DistrictMaster> districts = JsonConvert.DeserializeObject<List<DistrictMaster>>(body);
                 districtMasterDatabase.DeleteDistrictMaster();
-                districts.ForEach(d => districtMasterDatabase.AddDistrictMaster(d));
+                foreach (DistrictMaster district in districts)
+                {
+                    districtMasterDatabase.AddDistrictMaster(district);
+                }
                 Stamp("", "", "DistrictMaster");
                 return 200;
             }, "api/districts");
@@ -40,7 +44,10 @@ namespace quateVio.WebApi
                 TehsilMasterDatabase tehsilMasterDatabase = new TehsilMasterDatabase();
                 List<TehsilMaster> tehsils = JsonConvert.DeserializeObject<List<TehsilMaster>>(body);
                 tehsilMasterDatabase.DeleteTehsilMaster();
-                tehsils.ForEach(t => tehsilMasterDatabase.AddTehsilMaster(t));
+                foreach (TehsilMaster tehsil in tehsils)
+                {
+                    tehsilMasterDatabase.AddTehsilMaster(tehsil);
+                }
                 Stamp("", "", "TehsilMaster");
                 return 200;
             }, "api/tehsils");
@@ -53,6 +60,7 @@ namespace quateVio.WebApi
             {
                 VillageMasterDatabase villageMasterDatabase = new VillageMasterDatabase();
                 List<VillageMaster> villages = JsonConvert.DeserializeObject<List<VillageMaster>>(body);
+                List<string> tehsils = new List<string>();
                 if (tehsilcode == "99")
                 {
                     villageMasterDatabase.CustomDeleteVillageMaster(districtcode);
@@ -60,9 +68,17 @@ namespace quateVio.WebApi
                 else
                 {
                     villageMasterDatabase.CustomdeleteVillageMasterdisteh(districtcode, tehsilcode);
+                    tehsils.Add(tehsilcode);
                 }
-                villages.ForEach(v => villageMasterDatabase.AddVillageMaster(v));
-                foreach (string tehsil in tehsilcode == "99" ? villages.Select(v => v.tehsilcode).Distinct() : new[] { tehsilcode })
+                foreach (VillageMaster village in villages)
+                {
+                    villageMasterDatabase.AddVillageMaster(village);
+                    if (tehsilcode == "99" && !tehsils.Contains(village.tehsilcode))
+                    {
+                        tehsils.Add(village.tehsilcode);
+                    }
+                }
+                foreach (string tehsil in tehsils)
                 {
                     Stamp(districtcode, tehsil, "VillageMaster");
                 }
@@ -77,7 +93,10 @@ namespace quateVio.WebApi
                 JamabandiYearMasterDatabase jamabandiYearMasterDatabase = new JamabandiYearMasterDatabase();
                 List<JamabandiYearMaster> years = JsonConvert.DeserializeObject<List<JamabandiYearMaster>>(body);
                 jamabandiYearMasterDatabase.DeleteJamabandiYearMaster();
-                years.ForEach(y => jamabandiYearMasterDatabase.AddJamabandiYearMaster(y));
+                foreach (JamabandiYearMaster year in years)
+                {
+                    jamabandiYearMasterDatabase.AddJamabandiYearMaster(year);
+                }
                 return 200;
             }, "api/jamabandiyears", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode);
         }
@@ -89,7 +108,10 @@ namespace quateVio.WebApi
                 KhewatMasterDatabase khewatMasterDatabase = new KhewatMasterDatabase();
                 List<KhewatMaster> khewats = JsonConvert.DeserializeObject<List<KhewatMaster>>(body);
                 khewatMasterDatabase.DeleteKhewatMaster();
-                khewats.ForEach(k => khewatMasterDatabase.AddKhewatMaster(k));
+                foreach (KhewatMaster khewat in khewats)
+                {
+                    khewatMasterDatabase.AddKhewatMaster(khewat);
+                }
                 return 200;
             }, "api/khewats", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear);
         }
@@ -101,7 +123,10 @@ namespace quateVio.WebApi
                 KhatoniMasterDatabase khatoniMasterDatabase = new KhatoniMasterDatabase();
                 List<KhatoniMaster> khatonis = JsonConvert.DeserializeObject<List<KhatoniMaster>>(body);
                 khatoniMasterDatabase.DeleteKhatoniMaster();
-                khatonis.ForEach(k => khatoniMasterDatabase.AddKhatoniMaster(k));
+                foreach (KhatoniMaster khatoni in khatonis)
+                {
+                    khatoniMasterDatabase.AddKhatoniMaster(khatoni);
+                }
                 return 200;
             }, "api/khatonis", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear);
         }
@@ -113,7 +138,10 @@ namespace quateVio.WebApi
                 KhasraMasterDatabase khasraMasterDatabase = new KhasraMasterDatabase();
                 List<KhasraMaster> khasras = JsonConvert.DeserializeObject<List<KhasraMaster>>(body);
                 khasraMasterDatabase.DeleteKhasraMaster();
-                khasras.ForEach(k => khasraMasterDatabase.AddKhasraMaster(k));
+                foreach (KhasraMaster khasra in khasras)
+                {
+                    khasraMasterDatabase.AddKhasraMaster(khasra);
+                }
                 return 200;
             }, "api/khasras", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear);
         }
@@ -125,7 +153,10 @@ namespace quateVio.WebApi
                 OwnerNameDatabase ownerNameDatabase = new OwnerNameDatabase();
                 List<OwnerName> owners = JsonConvert.DeserializeObject<List<OwnerName>>(body);
                 ownerNameDatabase.DeleteOwnerName();
-                owners.ForEach(o => ownerNameDatabase.AddOwnerName(o));
+                foreach (OwnerName owner in owners)
+                {
+                    ownerNameDatabase.AddOwnerName(owner);
+                }
                 return 200;
             }, "api/shajranames", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear);
         }
@@ -138,7 +169,10 @@ namespace quateVio.WebApi
                 SearchByTehsilDatabase searchByTehsilDatabase = new SearchByTehsilDatabase();
                 List<SearchByTehsil> owners = JsonConvert.DeserializeObject<List<SearchByTehsil>>(body);
                 searchByTehsilDatabase.DeleteSearchByTehsil();
-                owners.ForEach(o => searchByTehsilDatabase.AddSearchByTehsil(o));
+                foreach (SearchByTehsil owner in owners)
+                {
+                    searchByTehsilDatabase.AddSearchByTehsil(owner);
+                }
                 return 200;
             }, "api/ownersbyname", "searchtype", searchtype.ToString(), "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear, "name", name);
         }
@@ -157,24 +191,57 @@ namespace quateVio.WebApi
                 {
                     return 404;
                 }
-                JObject key = JObject.FromObject(new { DistrictCode = districtcode, TehsilCode = tehsilcode, VillageCode = villagecode, Jyear = jamyear, KKKF = kkkf, JamabandiType = jamabanditype });
-                foreach (JObject row in record.Properties().SelectMany(p => p.Value.Children<JObject>()))
-                {
-                    row.Merge(key);
-                }
-                string where = "DistrictCode = '" + sqlvalue(districtcode) + "' and TehsilCode = '" + sqlvalue(tehsilcode) + "' and VillageCode = '" + sqlvalue(villagecode) + "' and Jyear = '" + sqlvalue(jamyear) + "' and KKKF = '" + sqlvalue(kkkf) + "' and JamabandiType = '" + sqlvalue(jamabanditype) + "'";
                 ViewJamabandiDatabase viewJamabandiDatabase = new ViewJamabandiDatabase();
                 ViewKhewatDatabase viewKhewatDatabase = new ViewKhewatDatabase();
                 ViewKhatauniDatabase viewKhatauniDatabase = new ViewKhatauniDatabase();
                 ViewKhasraDatabase viewKhasraDatabase = new ViewKhasraDatabase();
-                viewJamabandiDatabase.DeleteCustomViewJamabandi(where);
-                viewKhewatDatabase.DeleteCustomViewKhewat("delete from ViewKhewat where " + where);
-                viewKhatauniDatabase.DeleteCustomViewKhatauni("delete from ViewKhatauni where " + where);
-                viewKhasraDatabase.DeleteCustomViewKhasra("delete from ViewKhasra where " + where);
-                record["ViewJamabandi"].ToObject<List<ViewJamabandi>>().ForEach(r => viewJamabandiDatabase.AddViewJamabandi(r));
-                record["ViewKhewat"].ToObject<List<ViewKhewat>>().ForEach(r => viewKhewatDatabase.AddViewKhewat(r));
-                record["ViewKhatauni"].ToObject<List<ViewKhatauni>>().ForEach(r => viewKhatauniDatabase.AddViewKhatauni(r));
-                record["ViewKhasra"].ToObject<List<ViewKhasra>>().ForEach(r => viewKhasraDatabase.AddViewKhasra(r));
+                SQLiteConnection conn = DependencyService.Get<ISQLite>().GetConnection();
+                string key = " where DistrictCode = ? and TehsilCode = ? and VillageCode = ? and Jyear = ? and KKKF = ? and JamabandiType = ?";
+                object[] args = { districtcode, tehsilcode, villagecode, jamyear, kkkf, jamabanditype };
+                conn.Execute("delete from ViewJamabandi" + key, args);
+                conn.Execute("delete from ViewKhewat" + key, args);
+                conn.Execute("delete from ViewKhatauni" + key, args);
+                conn.Execute("delete from ViewKhasra" + key, args);
+                foreach (ViewJamabandi jamabandi in record["ViewJamabandi"].ToObject<List<ViewJamabandi>>())
+                {
+                    jamabandi.DistrictCode = districtcode;
+                    jamabandi.TehsilCode = tehsilcode;
+                    jamabandi.VillageCode = villagecode;
+                    jamabandi.Jyear = jamyear;
+                    jamabandi.KKKF = kkkf;
+                    jamabandi.JamabandiType = jamabanditype;
+                    viewJamabandiDatabase.AddViewJamabandi(jamabandi);
+                }
+                foreach (ViewKhewat khewat in record["ViewKhewat"].ToObject<List<ViewKhewat>>())
+                {
+                    khewat.DistrictCode = districtcode;
+                    khewat.TehsilCode = tehsilcode;
+                    khewat.VillageCode = villagecode;
+                    khewat.Jyear = jamyear;
+                    khewat.KKKF = kkkf;
+                    khewat.JamabandiType = jamabanditype;
+                    viewKhewatDatabase.AddViewKhewat(khewat);
+                }
+                foreach (ViewKhatauni khatauni in record["ViewKhatauni"].ToObject<List<ViewKhatauni>>())
+                {
+                    khatauni.DistrictCode = districtcode;
+                    khatauni.TehsilCode = tehsilcode;
+                    khatauni.VillageCode = villagecode;
+                    khatauni.Jyear = jamyear;
+                    khatauni.KKKF = kkkf;
+                    khatauni.JamabandiType = jamabanditype;
+                    viewKhatauniDatabase.AddViewKhatauni(khatauni);
+                }
+                foreach (ViewKhasra khasra in record["ViewKhasra"].ToObject<List<ViewKhasra>>())
+                {
+                    khasra.DistrictCode = districtcode;
+                    khasra.TehsilCode = tehsilcode;
+                    khasra.VillageCode = villagecode;
+                    khasra.Jyear = jamyear;
+                    khasra.KKKF = kkkf;
+                    khasra.JamabandiType = jamabanditype;
+                    viewKhasraDatabase.AddViewKhasra(khasra);
+                }
                 return 200;
             }, "api/jamabandi", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode, "jyear", jamyear, "jamabanditype", jamabanditype, "khewatcode", khewatcode, "khatonicode", khatonicode, "khasracode", khasracode);
             if (result == 200 && jamabanditype == "Khasra")
@@ -226,7 +293,10 @@ namespace quateVio.WebApi
                 DigitisedVillagesDetailsDatabase digitisedVillagesDetailsDatabase = new DigitisedVillagesDetailsDatabase();
                 List<DigitisedVillagesDetails> details = JsonConvert.DeserializeObject<List<DigitisedVillagesDetails>>(body);
                 digitisedVillagesDetailsDatabase.DeleteDigitisedVillagesDetails();
-                details.ForEach(d => digitisedVillagesDetailsDatabase.AddDigitisedVillagesDetails(d));
+                foreach (DigitisedVillagesDetails detail in details)
+                {
+                    digitisedVillagesDetailsDatabase.AddDigitisedVillagesDetails(detail);
+                }
                 return details.Any() ? 200 : 404;
             }, "api/digitisedvillage", "districtcode", districtcode, "tehsilcode", tehsilcode, "villagecode", villagecode);
         }
@@ -289,7 +359,7 @@ namespace quateVio.WebApi
         static void Stamp(string districtcode, string tehsilcode, string tablename)
         {
             LastUpdatedDatabase lastUpdatedDatabase = new LastUpdatedDatabase();
-            lastUpdatedDatabase.DeleteCustomLastUpdated("where districtcode='" + sqlvalue(districtcode) + "' and tehsilcode='" + sqlvalue(tehsilcode) + "' and lastupdatedtablename='" + tablename + "'");
+            DependencyService.Get<ISQLite>().GetConnection().Execute("delete from LastUpdated where districtcode = ? and tehsilcode = ? and lastupdatedtablename = ?", districtcode, tehsilcode, tablename);
             lastUpdatedDatabase.AddLastUpdated(new LastUpdated
             {
                 districtcode = districtcode,
@@ -298,11 +368,6 @@ namespace quateVio.WebApi
                 lastupdateddate = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                 lastupdateddatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)
             });
-        }
-
-        static string sqlvalue(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
         }
     }
 }
