@@ -46,7 +46,7 @@ namespace quateVio
                 }
                 catch (Exception ex)
                 {
-                    Application.Current.MainPage.DisplayAlert(Apptitle, ex.Message, "Close");
+                    Application.Current.MainPage?.DisplayAlert(Apptitle, ex.Message, "Close");
                 }
 
             }
@@ -173,7 +173,7 @@ namespace quateVio
             }
             catch (Exception ex)
             {
-                Application.Current.MainPage.DisplayAlert(Apptitle, ex.Message + "Failed to Load Default Data. Please Uninstall and then Re-install the App again", "OK");
+                Application.Current.MainPage?.DisplayAlert(Apptitle, ex.Message + "Failed to Load Default Data. Please Uninstall and then Re-install the App again", "OK");
             }
         }
         public static async Task<string> DownloadPDF_quatevio(string url)

@@ -65,7 +65,7 @@ namespace quateVio
 
             // Only code 0 keeps ResourceValue. Any other code, e.g. 1, gives "case when (1 = 0)",
             // which is false, so LocalResourceValue comes back under the ResourceValue alias.
-            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language.ToString())).ToList();
+            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language.ToString())).ToList();
             // Re-read after the write so the cached list matches what is now stored.
             App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
@@ -100,7 +100,7 @@ namespace quateVio
 
             App.Language = languagecode;
 
-            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language.ToString())).ToList();
+            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language.ToString())).ToList();
             App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
             Application.Current.MainPage = new NavigationPage(new PreferencePage()) { BarBackgroundColor = Color.FromHex("#598cc3"), BarTextColor = Color.WhiteSmoke };

@@ -30,7 +30,7 @@ namespace quateVio
             lbl_disclaimer.Text = App.GetLabelByKey("disclaimer");
             lbl_disclaimertext.Text = App.GetLabelByKey("disclaimervalue");
             lbl_appversion.Text = "Version : " + VersionTracking.CurrentVersion + " (" + "Updated On" + " : " + System.DateTime.Now.ToString("dd/MM/yyyy") + ")";
-            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
+            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
 
             lbl_heading.Text = App.GetLabelByKey("Preferences");
             btn_upddisteh.Text = App.GetLabelByKey("updatedisteh");
@@ -162,7 +162,7 @@ namespace quateVio
                 }
 
                 App.Language = languagecode;
-                App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
+                App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
                 App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
                 Application.Current.MainPage = new NavigationPage(new PreferencePage())
@@ -189,7 +189,7 @@ namespace quateVio
                 }
 
                 App.Language = languagecode;
-                App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
+                App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
                 App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
 
@@ -235,7 +235,7 @@ namespace quateVio
             }
 
             App.Language = languagecode;
-            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
+            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(string.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
             App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
 

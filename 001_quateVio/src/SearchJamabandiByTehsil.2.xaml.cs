@@ -127,6 +127,11 @@ namespace quateVio
                             listview_namelist.ItemsSource = searchByTehsilslist;
                             listview_namelist.IsVisible = true;
                         }
+                        else
+                        {
+                            listview_namelist.IsVisible = false;
+                            await DisplayAlert(App.Apptitle, App.GetLabelByKey("norecfndvalues"), App.GetLabelByKey("close"));
+                        }
 
 
 
@@ -639,7 +644,7 @@ namespace quateVio
                     khatonicode = key1List[0].Split('(', ')')[1].Trim() + "00";
                     khewatcode = "9999";
                     khasracode = "9999";
-                    kkkf=khatonicode.Replace("00","");
+                    kkkf=khatonicode.Remove(khatonicode.Length - 2);
                 }
                 else if (singlekey1.Contains("/"))
                 {
@@ -658,7 +663,7 @@ namespace quateVio
                     khewatcode = khewats.Trim() + "00";
                     khatonicode = "9999";
                     khasracode = "9999";
-                    kkkf = khewatcode.Replace("00", "");
+                    kkkf = khewatcode.Remove(khewatcode.Length - 2);
                 }
                 deletenamebasedjamabndikk(kkkf, jamabanditype);
                 saveselectionkhewatsnamebased(khewatcode, khatonicode, khasracode, kkkf, jamabanditype);

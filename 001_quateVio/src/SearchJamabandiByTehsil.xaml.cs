@@ -48,11 +48,11 @@ namespace quateVio
             lbl_footer.Text = App.GetLabelByKey("footer");
             lbl_searchbytehsil.Text = App.GetLabelByKey("SearchJamabandiTehsil");
          
-            lbl_searchbytehsil1.Text = "&#42 " + App.GetLabelByKey("mandatory");
-            lblDistrict.Text = App.GetLabelByKey("District") + " &#42";
+            lbl_searchbytehsil1.Text = "* " + App.GetLabelByKey("mandatory");
+            lblDistrict.Text = App.GetLabelByKey("District") + " *";
             picker_district.Title = App.GetLabelByKey("selectdistrict");
 
-            lblTehsil.Text = App.GetLabelByKey("Tehsil") + " &#42";
+            lblTehsil.Text = App.GetLabelByKey("Tehsil") + " *";
             editor_tehsil.Placeholder = App.GetLabelByKey("selecttehsil");
 
             lbl_popuptehsil.Text = App.GetLabelByKey("taptehsil");
@@ -66,7 +66,7 @@ namespace quateVio
             picker_jyear.Title = App.GetLabelByKey("selectjyear");
 
             lbl_searchfrom.Text = App.GetLabelByKey("SearchNamefrom");
-            lbl_name.Text = App.GetLabelByKey("minname") + " &#42";
+            lbl_name.Text = App.GetLabelByKey("minname") + " *";
             entry_name.Placeholder = App.GetLabelByKey("minnamehint");
             btn_searchbyname.Text = App.GetLabelByKey("search");
 

@@ -287,7 +287,14 @@ namespace quateVio
                 lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingpdf"); ;
                 var result2 = await service.GetJamabandiPDFurl(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode);
                 Loading_activity.IsVisible = false;
-                saveselectiononlyforpdf();
+                if (result == 200 && result2 != null)
+                {
+                    saveselectiononlyforpdf();
+                }
+                else
+                {
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("noservice"), App.GetLabelByKey("close"));
+                }
             }
             else
             {
@@ -311,7 +318,7 @@ namespace quateVio
             saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from saveJamabandi where " + queryStringF1).ToList();
             if (saveJamabandilist.Any())
             {
-                var action = await DisplayActionSheet(App.GetLabelByKey("jamsaved") + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain"));
+                var action = await DisplayActionSheet(App.GetLabelByKey("jamsaved") + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")) ?? "";
 
                 if (action.Contains(App.GetLabelByKey("viewsaved")))
                 {
@@ -359,9 +366,12 @@ namespace quateVio
                     if (result == 200)
                     {
                         await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text, optiontypeselected));
-
+                        saveselection();
                     }
-                    saveselection();
+                    else
+                    {
+                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("noservice"), App.GetLabelByKey("close"));
+                    }
                 }
                 else
                 {
@@ -385,7 +395,7 @@ namespace quateVio
                 {
                     if (x.Contains("Y"))
                     {
-                        var action = await DisplayActionSheet(App.GetLabelByKey("mapsaved") + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("downloadagain"), App.GetLabelByKey("viewmap"));
+                        var action = await DisplayActionSheet(App.GetLabelByKey("mapsaved") + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("downloadagain"), App.GetLabelByKey("viewmap")) ?? "";
 
                         if (action.Contains(App.GetLabelByKey("viewsaved")))
                         {

@@ -303,7 +303,7 @@ namespace quateVio
                 }
                 else
                 {
-                    optiontypeselected = "Khatauni";
+                    namebasejamabanditype = "Khatauni";
                     khatonicode = selectedValue_kkk.Replace(App.GetLabelByKey("khatauni"), "");
                     khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
                     khewatcode = "9999";
@@ -332,7 +332,7 @@ namespace quateVio
                             khatonicode = params3s[i].Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
                         else if (params3s[i].Contains("/"))
                         {
@@ -343,7 +343,7 @@ namespace quateVio
                             khewatcode = khewatnumber.ToString();
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = params3s[i].Replace(" ", "");
+                            namebasekkkfvalues = khewatcode;
                         }
                         else
                         {
@@ -365,7 +365,7 @@ namespace quateVio
                         khatonicode = params3s[0].Split('(', ')')[1].Trim() + "00";
                         khewatcode = "9999";
                         khasracode = "9999";
-                        namebasekkkfvalues = khatonicode.Replace("00", "");
+                        namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                     }
                     else if (temparams6.Contains("/"))
                     {
@@ -384,7 +384,7 @@ namespace quateVio
                         khewatcode = temparams.Trim() + "00";
                         khatonicode = "9999";
                         khasracode = "9999";
-                        namebasekkkfvalues = khewatcode.Replace("00","");
+                        namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
                     }
 
                 }
@@ -410,7 +410,11 @@ namespace quateVio
                             khewatcode = khatas.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                            namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
+                            if (namebasekkkfvalues.Contains("/"))
+                            {
+                                khewatcode = ((int.Parse(namebasekkkfvalues.Split('/')[0]) * 100) + int.Parse(namebasekkkfvalues.Split('/')[1])).ToString();
+                            }
                         }
                         else
                         {
@@ -419,7 +423,7 @@ namespace quateVio
                             khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00","");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
 
                         HitServices hitservices = new HitServices();
@@ -469,7 +473,7 @@ namespace quateVio
                                 khatonicode = params3s[i].Split('(', ')')[1].Trim() + "00";
                                 khewatcode = "9999";
                                 khasracode = "9999";
-                                namebasekkkfvalues = khatonicode.Replace("00", "");
+                                namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                             }
                             else if (params3s[i].Contains("/"))
                             {
@@ -480,7 +484,7 @@ namespace quateVio
                                 khewatcode = khewatnumber.ToString();
                                 khatonicode = "9999";
                                 khasracode = "9999";
-                                namebasekkkfvalues = params3s[i].Replace(" ", "");
+                                namebasekkkfvalues = khewatcode;
                             }
                             else
                             {
@@ -505,7 +509,7 @@ namespace quateVio
                             khatonicode = params3s[0].Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
                         else if (temparams6.Contains("/"))
                         {
@@ -524,7 +528,7 @@ namespace quateVio
                             khewatcode = temparams.Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                            namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
                         }
 
                         deletenamebasedjamabndikk(namebasekkkfvalues, namebasejamabanditype);
@@ -578,7 +582,11 @@ namespace quateVio
                             khewatcode = kk00s.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                            namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
+                            if (namebasekkkfvalues.Contains("/"))
+                            {
+                                khewatcode = ((int.Parse(namebasekkkfvalues.Split('/')[0]) * 100) + int.Parse(namebasekkkfvalues.Split('/')[1])).ToString();
+                            }
                         }
                         else
                         {
@@ -587,7 +595,7 @@ namespace quateVio
                             khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
 
                         HitServices hitservices = new HitServices();

@@ -46,7 +46,7 @@ namespace quateVio
                             khatonicode = khewatsnumber[j].Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
                         else if (khewatsnumber[j].Contains("/"))
                         {
@@ -59,9 +59,9 @@ namespace quateVio
                             khewatcode = sum.ToString();
                             khatonicode = "9999";
                             khasracode = "9999";
-                            // In the multi-entry case KKKF is the part after the slash with spaces
-                            // removed, e.g. "3" for "12/3".
-                            namebasekkkfvalues = khewatsnumber[j].Replace(" ", "");
+                            // As in the single-entry case, KKKF is the combined code, e.g. "1203"
+                            // for "12/3".
+                            namebasekkkfvalues = khewatcode;
                         }
                         else
                         {
@@ -85,7 +85,7 @@ namespace quateVio
                         khatonicode = khewatsnumber[0].Split('(', ')')[1].Trim() + "00";
                         khewatcode = "9999";
                         khasracode = "9999";
-                        namebasekkkfvalues = khatonicode.Replace("00", "");
+                        namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                     }
                     else if (khewatsnumberelse.Contains("/"))
                     {
@@ -106,9 +106,8 @@ namespace quateVio
                         khewatcode = khewatsnumber[0].Trim() + "00";
                         khatonicode = "9999";
                         khasracode = "9999";
-                        // Replace removes every "00" in the code, not only the suffix appended
-                        // above.
-                        namebasekkkfvalues = khewatcode.Replace("00", "");
+                        // Only the "00" appended above is dropped.
+                        namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
                     }
 
                 }
@@ -126,13 +125,14 @@ namespace quateVio
             {
                 stack_savecriteria.IsVisible = true;
                 string portdatenamebase = saveJamabandilist.ElementAt(0).PortDate;
-                // Choosing cancel returns the cancel label, which contains neither option, so the
-                // handler then does nothing.
-                var whatToDonamebased = await DisplayActionSheet(App.GetLabelByKey("jamalredydown") + @portdatenamebase + ".\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain"));
+                // Choosing cancel returns the cancel label and dismissing the sheet null, read as
+                // "", which contain neither option, so the handler then does nothing.
+                var whatToDonamebased = await DisplayActionSheet(App.GetLabelByKey("jamalredydown") + @portdatenamebase + ".\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")) ?? "";
 
                 // The picker selection replaces the codes derived from the owner record. An item
-                // "<khewat label> 12" gives khewatcode "1200" and KKKF "12". Any other item is
-                // treated as a Khatauni and must contain a parenthesised number.
+                // "<khewat label> 12" gives khewatcode "1200" and KKKF "12", "12/3" gives 1203 and
+                // KKKF "12/3". Any other item is treated as a Khatauni and must contain a
+                // parenthesised number.
                 string selectedItemFromSavedRecord = picker_namebasejambandi.SelectedItem.ToString().Trim();
                 if (selectedItemFromSavedRecord.Contains(App.GetLabelByKey("khewat")))
                 {
@@ -140,7 +140,11 @@ namespace quateVio
                     khewatcode = selectedItemFromSavedRecord.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
                     khatonicode = "9999";
                     khasracode = "9999";
-                    namebasekkkfvalues = khewatcode.Replace("00", "");
+                    namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
+                    if (namebasekkkfvalues.Contains("/"))
+                    {
+                        khewatcode = ((int.Parse(namebasekkkfvalues.Split('/')[0]) * 100) + int.Parse(namebasekkkfvalues.Split('/')[1])).ToString();
+                    }
                 }
                 else
                 {
@@ -149,7 +153,7 @@ namespace quateVio
                     khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
                     khewatcode = "9999";
                     khasracode = "9999";
-                    namebasekkkfvalues = khatonicode.Replace("00", "");
+                    namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                 }
 
                 if (whatToDonamebased.Contains(App.GetLabelByKey("viewsaved")))
@@ -169,7 +173,7 @@ namespace quateVio
                             HitServices service = new HitServices();
                             Loading_activity.IsVisible = true;
                             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
-                            int result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
+                            int result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
                             Loading_activity.IsVisible = false;
                             if (result == 200)
                             {
@@ -177,7 +181,7 @@ namespace quateVio
                                 // something changes the field during the awaits.
                                 if (clickedfrom.Contains("V"))
                                 {
-                                    await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text,optiontypeselected));
+                                    await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, namebasekkkfvalues, namebasejamabanditype));
                                 }
                             }
                             else
@@ -199,13 +203,13 @@ namespace quateVio
                         HitServices service = new HitServices();
                         Loading_activity.IsVisible = true;
                         lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
-                        int result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
+                        int result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
                         Loading_activity.IsVisible = false;
                         if (result == 200)
                         {
                             if (clickedfrom.Contains("V"))
                             {
-                               await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, namebasekkkfvalues, optiontypeselected));
+                               await Navigation.PushAsync(new ViewJamabandiPage(districtcode, tehsilcode, villagecode, jamyear, namebasekkkfvalues, namebasejamabanditype));
                             }
                         }
                         else
@@ -240,7 +244,7 @@ namespace quateVio
                                 khatonicode = khewatsnumber[j].Split('(', ')')[1].Trim() + "00";
                                 khewatcode = "9999";
                                 khasracode = "9999";
-                                namebasekkkfvalues = khatonicode.Replace("00", "");
+                                namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                             }
                             else if (khewatsnumber[j].Contains("/"))
                             {
@@ -251,7 +255,7 @@ namespace quateVio
                                 khewatcode = sum.ToString();
                                 khatonicode = "9999";
                                 khasracode = "9999";
-                                namebasekkkfvalues = khewatsnumber[j].Replace(" ", "");
+                                namebasekkkfvalues = khewatcode;
                             }
                             else
                             {
@@ -277,7 +281,7 @@ namespace quateVio
                             khatonicode = khewatsnumber[0].Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
                         else if (khewatsnumberelse.Contains("/"))
                         {
@@ -296,7 +300,7 @@ namespace quateVio
                             khewatcode = khewatsnumber[0].Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                            namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
                         }
                         deletenamebasedjamabndikk(namebasekkkfvalues, namebasejamabanditype);
                         saveselectionkhewatsnamebased(khewatcode, khatonicode, khasracode, namebasekkkfvalues, namebasejamabanditype);
@@ -349,7 +353,11 @@ namespace quateVio
                             khewatcode = selectedItemFromSavedRecord.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khewatcode.Replace("00", "");
+                            namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
+                            if (namebasekkkfvalues.Contains("/"))
+                            {
+                                khewatcode = ((int.Parse(namebasekkkfvalues.Split('/')[0]) * 100) + int.Parse(namebasekkkfvalues.Split('/')[1])).ToString();
+                            }
                         }
                         else
                         {
@@ -358,7 +366,7 @@ namespace quateVio
                             khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = khatonicode.Replace("00", "");
+                            namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
 
                         HitServices service = new HitServices();

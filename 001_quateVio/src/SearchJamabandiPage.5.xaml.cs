@@ -50,7 +50,7 @@ namespace quateVio
                                         khatonicode = khewatkha_array[i].Split('(', ')')[1].Trim() + "00";
                                         khewatcode = "9999";
                                         khasracode = "9999";
-                                        namebasekkkfvalues = khatonicode.Replace("00", "");
+                                        namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                                     }
                                     else if (khewatkha_array[i].Contains("/"))
                                     {
@@ -67,7 +67,7 @@ namespace quateVio
                                         khatonicode = "9999";
                                         khasracode = "9999";
                                         
-                                        namebasekkkfvalues = khewatkha_array[i].Replace(" ", "");
+                                        namebasekkkfvalues = khewatcode;
                                     }
                                     else
                                     {
@@ -98,7 +98,7 @@ namespace quateVio
                                     khatonicode = khewatkha_array[0].Split('(', ')')[1].Trim() + "00";
                                     khewatcode = "9999";
                                     khasracode = "9999";
-                                    namebasekkkfvalues = khatonicode.Replace("00", "");
+                                    namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                                 }
                                 else if (jmvalue.Contains("/"))
                                 {
@@ -124,7 +124,7 @@ namespace quateVio
                                     khewatcode = khewat_kha.Trim() + "00";
                                     khatonicode = "9999";
                                     khasracode = "9999";
-                                    namebasekkkfvalues = khewatcode.Replace("00", "");
+                                    namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
 
                                 }
 
@@ -187,6 +187,10 @@ namespace quateVio
                                 "' and JamabandiType = '" + SqlText(optiontypeselected) + "'";
 
                     saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + searchcriteria ).ToList();
+                    if (saveJamabandilist.Any())
+                    {
+                        DependencyService.Get<ISQLite>().GetConnection().Execute("delete from SaveJamabandi where DistrictCode = ? and TehsilCode = ? and VillageCode = ? and Jyear = ? and KKKF = ? and JamabandiType = ?", districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text, optiontypeselected);
+                    }
 
 
                     HitServices hitServices = new HitServices();

@@ -32,6 +32,7 @@ namespace quateVio
             TehsilMaster m_objTypesModel = e.Item as TehsilMaster;
             editor_tehsil.Text = m_objTypesModel.tehsilName;
             tehsilcode = m_objTypesModel.tehsilcode;
+            editor_Village.Text = "";
             popuptehsil.IsVisible = false;
 
 
@@ -261,9 +262,7 @@ namespace quateVio
 
         private async void picker_jyear_Focused(object sender, FocusEventArgs e)
         {
-            await checkvalidationTehsilVillage(picker_reporttype);
-
-            if(picker_jyear.SelectedIndex == -1) {
+            if(await checkvalidationTehsilVillage(picker_jyear) && picker_jyear.SelectedIndex == -1) {
                 HitServices hitServices = new HitServices();
 
                 Loading_activity.IsVisible = true;

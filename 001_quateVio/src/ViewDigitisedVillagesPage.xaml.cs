@@ -44,9 +44,9 @@ namespace quateVio
             lbl_subtitle.Text = App.GetLabelByKey("deptt");
             lbl_footer.Text = App.GetLabelByKey("footer");
             lbl_viewdigiti.Text = App.GetLabelByKey("viewdigistedvillage");
-            lbl_District.Text = App.GetLabelByKey("District") + " &#42";
-            lbl_Tehsil.Text = App.GetLabelByKey("Tehsil") + " &#42";
-            lbl_village.Text = App.GetLabelByKey("village") + " &#42";
+            lbl_District.Text = App.GetLabelByKey("District") + " *";
+            lbl_Tehsil.Text = App.GetLabelByKey("Tehsil") + " *";
+            lbl_village.Text = App.GetLabelByKey("village") + " *";
             picker_district.Title = App.GetLabelByKey("selectdistrict");
             editor_tehsil.Placeholder = App.GetLabelByKey("selecttehsil");
             editor_Village.Placeholder = App.GetLabelByKey("selectvillage");
@@ -144,6 +144,7 @@ namespace quateVio
             TehsilMaster student = e.Item as TehsilMaster;
             editor_tehsil.Text = student.tehsilName;
             tehsilcode = student.tehsilcode;
+            editor_Village.Text = "";
             popuptehsil.IsVisible = false;
 
             LastUpdatedDatabase lastUpdatedDatabase = new LastUpdatedDatabase();
@@ -349,7 +350,11 @@ namespace quateVio
         private async void btn_search_Clicked(object sender, EventArgs e)
         {
             grid_labels.IsVisible = false;
-            if (await checkvalidation())
+            if (!await checkvalidation())
+            {
+                return;
+            }
+            if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
             {
                 Loading_activity.IsVisible = true;
                 lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n";

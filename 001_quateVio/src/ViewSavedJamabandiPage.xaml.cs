@@ -117,14 +117,23 @@ namespace quateVio
 
 
                     HitServices service = new HitServices();
+                    Loading_activity.IsVisible = true;
                     lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
-                    await service.GetViewJamabandi(DistrictCode, TehsilCode, VillageCode, Jyear, jamtype, khewatcode, khatonicode, khasracode,khattiekhata);
+                    int result = await service.GetViewJamabandi(DistrictCode, TehsilCode, VillageCode, Jyear, jamtype, khewatcode, khatonicode, khasracode,khattiekhata);
                     Loading_activity.IsVisible = false;
+                    if (result == 200)
+                    {
+                        await Navigation.PushAsync(new ViewJamabandiPage(DistrictCode, TehsilCode, VillageCode, Jyear, khattiekhata, jamtype));
+                    }
+                    else
+                    {
+                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("noservice"), App.GetLabelByKey("close"));
+                    }
 
                 }
                 else
                 {
-                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
 
                 }
 
@@ -219,7 +228,7 @@ namespace quateVio
                     }
                     else
                     {
-                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
 
                     }
                 }
@@ -247,7 +256,7 @@ namespace quateVio
                 }
                 else
                 {
-                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
 
                 }
             }
@@ -294,7 +303,7 @@ namespace quateVio
             }
             else
             {
-                await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
 
             }
         }
@@ -309,7 +318,7 @@ namespace quateVio
             string kkkf = arr[4];
             string jamtype = arr[5];
             
-                string action = await DisplayActionSheet(App.GetLabelByKey("appname"), App.GetLabelByKey("cancel"), null, new string[] { App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain") });
+                string action = await DisplayActionSheet(App.GetLabelByKey("appname"), App.GetLabelByKey("cancel"), null, new string[] { App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain") }) ?? "";
                 if (action.Contains(App.GetLabelByKey("viewsaved")))
                 {
                     await Navigation.PushAsync(new ViewMapImagePage(DistrictCode, TehsilCode, VillageCode, Jyear, kkkf));
@@ -328,10 +337,14 @@ namespace quateVio
                             saveselectionmap(DistrictCode, TehsilCode, VillageCode, Jyear, kkkf, jamtype);
                             await Navigation.PushAsync(new ViewMapImagePage(DistrictCode, TehsilCode, VillageCode, Jyear, kkkf));
                         }
+                        else
+                        {
+                            await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("noservice"), App.GetLabelByKey("close"));
+                        }
                     }
                     else
                     {
-                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                        await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                     }
                 }
         }
@@ -391,7 +404,7 @@ namespace quateVio
 
             string conditions = " DistrictCode = '" + SqlValue(DistrictCode) + "' and TehsilCode = '" + SqlValue(TehsilCode) + "' and VillageCode = '" + SqlValue(VillageCode) + "' and Jyear = '" + SqlValue(Jyear) + "' and KKKF = '" + SqlValue(kkkf) + "' and JamabandiType = '" + SqlValue(jamtype) + "'";
             string selectsavejamabandiquery = "select * from savejamabandi where " + conditions;
-            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi(selectsavejamabandiquery).ToList<SaveJamabandi>();
+            var saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi(selectsavejamabandiquery).ToList<SaveJamabandi>();
 
             string districtcode = saveJamabandilist.ElementAt(0).DistrictCode;
             string districtname = saveJamabandilist.ElementAt(0).DistrictName;

@@ -124,7 +124,7 @@ namespace quateVio
             }
             else
             {
-                await DisplayAlert(App.Apptitle, App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                await DisplayAlert(App.Apptitle, App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                 return;
             }
 

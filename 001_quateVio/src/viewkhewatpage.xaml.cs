@@ -39,7 +39,7 @@ namespace quateVio
                 lbl_khewatval.Text = khewatno;
                 lbl_NamPatival.Text = namepati;
                 lbl_Mutablaval.Text = mutabla;
-                lbl_Kafiyatval.Text = kafiyat.Replace("$","\n");
+                lbl_Kafiyatval.Text = kafiyat?.Replace("$","\n");
                 lbl_Ownerval.Text = naammalik;
                 lbl_areaunitvalue.Text = areaunit;
                 if (viewKhewatlist.Count>1)

@@ -82,6 +82,8 @@ namespace quateVio.Tests
             Run("back");
             Run("back");
             Assert.Contains("lbl_map=Map", Run("row listView_saveddetails 0"));
+            Run("rowtap listView_jamabandidetails 0 img_map");
+            Run("back");
             Assert.Contains("SHEET quateVio: [View Saved|Download Again|Cancel]", Run("rowtap listView_jamabandidetails 0 img_map"));
             Assert.Contains("lbl_mapinfo Label: Latest map (2019)", Run("answer View Saved"));
             Run("back");

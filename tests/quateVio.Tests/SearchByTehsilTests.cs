@@ -50,6 +50,30 @@ namespace quateVio.Tests
             Assert.Contains("listView_shajradetails#0 Ram Kumar", Run("tab 1"));
         }
 
+        [Fact]
+        public void An_owners_only_number_holding_00_is_saved_with_its_digits()
+        {
+            Run("tap btn_searchbytehsil");
+            Run("pick picker_district 1");
+            Run("type SearchBar_tehsil CHAM");
+            Run("row SearchTehsilList 0");
+            Run("row SearchVillageList 0"); // Kuranh: Mohan Singh holds khewat 100, Gian Chand khatauni 200
+            foreach (var name in new[] { "Mohan", "Gian" })
+            {
+                Run("type entry_name " + name);
+                Run("tap btn_searchbyname");
+                Run("row listview_namelist 0");
+                Run("tap btn_savecriteria");
+                Run("answer Close");
+                Run("tap popupkhewatkhatauniCancel");
+            }
+            Run("toolbar 0");
+            Run("tap btn_savedrecords");
+            var saved = Run("row listView_saveddetails 0");
+            Assert.Contains("listView_jamabandidetails#0 Khewat 100", saved);
+            Assert.Contains("listView_jamabandidetails#1 Khatauni 200", saved);
+        }
+
         [Theory]
         [InlineData("Sham", 1, "jamabanditype=Khatauni&khewatcode=9999&khatonicode=4500&")]  // "(45)": 45+"00"
         [InlineData("Devi", 0, "jamabanditype=Khewat&khewatcode=1400&khatonicode=9999&")]    // "14", the owner's only entry: 14+"00"

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using SQLite;
+using quateVio.Helpers;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -29,6 +30,10 @@ namespace quateVio.Tests
             Assert.Contains("SearchVillageList#1 Sarol", Run("row SearchTehsilList 0"));
             Assert.Contains("SearchVillageList#0 Sarol", Run("type SearchBar_Village Sar"));
             Assert.Contains("picker_jyear Picker: Select Year: 2019-2020 [2019-2020|2014-2015]", Run("row SearchVillageList 0"));
+            Run("focus editor_tehsil");
+            Run("row SearchTehsilList 1");
+            Run("tap popupvillageCancel");
+            Assert.Contains("ALERT quateVio: Select Village [Close]", Run("focus picker_reporttype"));
         }
 
         [Fact]
@@ -76,6 +81,10 @@ namespace quateVio.Tests
             PickNumber(1, 0);
             Assert.Contains("ALERT quateVio: Search criteria saved successfully.", Run("tap btn_savecriteria"));
             Run("answer Close");
+            Run("tap btn_savecriteria");
+            Run("answer Close");
+            using (var db = new SQLiteConnection(Path.Combine(DataDir, "quateVio.db3")))
+                Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from SaveJamabandi where KKKF = ?", "45"));
             Run("toolbar 0");
             Assert.Contains("Searched Through | View Jamabandi | Report Type | Jamabandi | Search By | Khatauni", Run("tap btn_savedrecords"));
             Assert.Contains("listView_jamabandidetails#0 Khatauni 45", Run("row listView_saveddetails 0"));
@@ -164,10 +173,15 @@ namespace quateVio.Tests
             Run("tap btn_viewjamabandi");
             Run("back");
             Connectivity.NetworkAccess = NetworkAccess.None;
+            using (var db = new SQLiteConnection(Path.Combine(DataDir, "quateVio.db3")))
+                db.Execute("update ViewKhewat set kafiyat = null");
+            Run("tap btn_viewjamabandi");
+            Run("back");
             Assert.Contains("SHEET This Jamabandi is already saved.", Run("tap btn_viewjamabandi"));
             var saved = Run("answer View Saved");
             Assert.Contains("lbl_JamabandiDetails Label: Jamabandi - Khewat 12", saved);
             Assert.Contains("listView_khatauni#0 45", saved);
+            Assert.Contains("lbl_Ownerval Label: Ram Lal s/o Hari Ram 1/2", Run("row listView_khewat 0"));
         }
 
         [Fact]
@@ -200,6 +214,86 @@ namespace quateVio.Tests
             var saved = Run("row listView_saveddetails 0").Split('\n');
             Assert.Contains(saved, l => l.StartsWith("listView_jamabandidetails#0 Khasra 123/2") && l.Contains("lbl_map=Map"));
             Assert.Contains(saved, l => l.StartsWith("listView_jamabandidetails#1 Khasra 124") && !l.Contains("lbl_map"));
+            Run("rowtap listView_jamabandidetails 0 img_map");
+            Run("answer Download Again");
+            Run("back");
+            Assert.Contains("listView_jamabandidetails#0 Khasra 124", Run("type searchBar_jamabandi 124"));
+        }
+
+        [Fact]
+        public void A_failed_view_or_pdf_is_not_recorded_as_saved()
+        {
+            OpenSarol();
+            PickNumber(0, 0);
+            Constants.ServiceUrl = "http://127.0.0.1:1/";
+            Run("tap btn_downloadpdf");
+            Assert.Contains("ALERT quateVio: Service is not available", Run("answer OK"));
+            Run("answer Close");
+            Assert.Contains("ALERT quateVio: Service is not available", Run("tap btn_viewjamabandi"));
+            Run("answer Close");
+            Constants.ServiceUrl = ServerUrl;
+            Assert.StartsWith("PAGE ViewJamabandiPage", Run("tap btn_viewjamabandi"));
+        }
+
+        // Name search: Report Jamabandi, option 3 Name, then the owner whose name holds `name`.
+        void PickOwner(string name)
+        {
+            Run("pick picker_reporttype 0");
+            Run("pick picker_optiontype 3");
+            Run("type SearchBar_namebaseshajra " + name);
+            Run("row Searchnamebaseshjaralistview 0");
+        }
+
+        [Fact]
+        public void A_saved_owner_search_without_its_rows_fetches_the_picked_record()
+        {
+            OpenSarol();
+            PickOwner("Ram Lal");
+            Run("tap btn_savecriteria");
+            Run("answer Close");
+            Run("tap btn_viewjamabandinamebased");
+            Assert.Contains("lbl_JamabandiDetails Label: Jamabandi - Khewat 12", Run("answer View Saved"));
+            Run("back");
+            Run("tap btn_viewjamabandinamebased");
+            Assert.Contains("lbl_JamabandiDetails Label: Jamabandi - Khewat 12", Run("answer Download Again"));
+        }
+
+        [Fact]
+        public void An_owners_slash_khewat_is_sent_and_saved_as_its_combined_code()
+        {
+            OpenSarol();
+            PickOwner("Kumar");
+            Assert.Contains("khewatcode=1203&", Run("tap btn_downloadpdfnamebased"));
+            Run("back");
+            Run("tap btn_downloadpdfnamebased");
+            Assert.Contains("khewatcode=1203&", Run("answer Yes"));
+            Run("back");
+            Run("toolbar 0");
+            Run("tap btn_savedrecords");
+            Assert.Contains("listView_jamabandidetails#1 Khewat 1203", Run("row listView_saveddetails 0"));
+        }
+
+        [Fact]
+        public void An_owners_only_number_holding_00_keeps_its_digits()
+        {
+            Run("tap btn_search");
+            Run("pick picker_district 1");
+            Run("type SearchBar_tehsil CHA");
+            Run("row SearchTehsilList 0");
+            Run("row SearchVillageList 0"); // Kuranh: Mohan Singh holds khewat 100, Gian Chand khatauni 200
+            PickOwner("Mohan");
+            Assert.Contains("lbl_JamabandiDetails Label: Jamabandi - Khewat 100", Run("tap btn_viewjamabandinamebased"));
+            Run("back");
+            Run("focus editor_namebaseshajravalues");
+            Run("type SearchBar_namebaseshajra Gian");
+            Run("row Searchnamebaseshjaralistview 0");
+            Run("tap btn_savecriteria");
+            Run("answer Close");
+            Run("toolbar 0");
+            Run("tap btn_savedrecords");
+            var saved = Run("row listView_saveddetails 0");
+            Assert.Contains("listView_jamabandidetails#0 Khewat 100", saved);
+            Assert.Contains("listView_jamabandidetails#1 Khatauni 200", saved);
         }
 
         [Fact]

@@ -91,6 +91,10 @@ namespace quateVio.Tests
             Run("focus editor_Village");
             Run("row SearchVillageList 0");
             Assert.DoesNotContain("lbl_jamshjvalue", Run("tap btn_search"));
+            Run("focus editor_tehsil");
+            Run("row SearchTehsilList 2");
+            Run("tap popupvillageCancel");
+            Assert.Contains("ALERT quateVio: Select Village", Run("tap btn_search"));
         }
 
         [Fact]
