@@ -202,6 +202,8 @@ namespace quateVio
                 khewatcode = "9999";
                 khatonicode = "9999";
                 khasracode = selectedKKKValue.KValue;
+                // A map viewed before belongs to another khasra.
+                Preferences.Set("mapexistsornot", "False");
             }
             stack_dwnldbuttonsnamebased.IsVisible = false;
             popupkkkvalues.IsVisible = false;

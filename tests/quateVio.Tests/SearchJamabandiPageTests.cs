@@ -221,6 +221,23 @@ namespace quateVio.Tests
         }
 
         [Fact]
+        public void A_khasra_saved_after_another_khasras_map_is_saved_without_it()
+        {
+            OpenSarol();
+            PickNumber(2, 0);
+            Run("tap btn_viewmap");
+            Run("back");
+            Run("focus editor_kkkvalues");
+            Run("row SearchkkkList 1");
+            Run("tap btn_savecriteria");
+            Run("answer Close");
+            Run("toolbar 0");
+            Run("tap btn_savedrecords");
+            var saved = Run("row listView_saveddetails 0").Split('\n');
+            Assert.Contains(saved, l => l.StartsWith("listView_jamabandidetails#1 Khasra 124") && !l.Contains("lbl_map"));
+        }
+
+        [Fact]
         public void A_failed_view_or_pdf_is_not_recorded_as_saved()
         {
             OpenSarol();
