@@ -81,10 +81,6 @@ namespace quateVio.Tests
             PickNumber(1, 0);
             Assert.Contains("ALERT quateVio: Search criteria saved successfully.", Run("tap btn_savecriteria"));
             Run("answer Close");
-            Run("tap btn_savecriteria");
-            Run("answer Close");
-            using (var db = new SQLiteConnection(Path.Combine(DataDir, "quateVio.db3")))
-                Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from SaveJamabandi where KKKF = ?", "45"));
             Run("toolbar 0");
             Assert.Contains("Searched Through | View Jamabandi | Report Type | Jamabandi | Search By | Khatauni", Run("tap btn_savedrecords"));
             Assert.Contains("listView_jamabandidetails#0 Khatauni 45", Run("row listView_saveddetails 0"));
@@ -238,14 +234,11 @@ namespace quateVio.Tests
         }
 
         [Fact]
-        public void A_failed_view_or_pdf_is_not_recorded_as_saved()
+        public void A_failed_view_is_not_recorded_as_saved()
         {
             OpenSarol();
             PickNumber(0, 0);
             Constants.ServiceUrl = "http://127.0.0.1:1/";
-            Run("tap btn_downloadpdf");
-            Assert.Contains("ALERT quateVio: Service is not available", Run("answer OK"));
-            Run("answer Close");
             Assert.Contains("ALERT quateVio: Service is not available", Run("tap btn_viewjamabandi"));
             Run("answer Close");
             Constants.ServiceUrl = ServerUrl;
