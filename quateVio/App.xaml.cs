@@ -150,20 +150,20 @@ namespace quateVio
                 // Clears the table first so each call rebuilds it rather than adding duplicate
                 // rows.
                 languageMasterDatabase.DeleteLanguageMaster();
-                foreach (var vehicletp in root)
+                foreach (var table in root)
                 {
-                    if (vehicletp.Key == "languagemaster")
+                    if (table.Key == "languagemaster")
                     {
-                        JToken vehmasterspecs = vehicletp.Value;
+                        JToken rows = table.Value;
                         LanguageMaster languageMasterrecord = new LanguageMaster();
-                        foreach (JToken specs in vehmasterspecs)
+                        foreach (JToken row in rows)
                         {
-                            languageMasterrecord.StateID = specs["StateID"].ToString();
-                            languageMasterrecord.MultipleResourceKey = specs["MultipleResourceKey"].ToString();
-                            languageMasterrecord.ResourceKey = specs["ResourceKey"].ToString();
-                            languageMasterrecord.ResourceValue = specs["ResourceValue"].ToString();
-                            languageMasterrecord.LocalResourceValue = specs["LocalResourceValue"].ToString();
-                            languageMasterrecord.Sequence = specs["Sequence"].ToString();
+                            languageMasterrecord.StateID = row["StateID"].ToString();
+                            languageMasterrecord.MultipleResourceKey = row["MultipleResourceKey"].ToString();
+                            languageMasterrecord.ResourceKey = row["ResourceKey"].ToString();
+                            languageMasterrecord.ResourceValue = row["ResourceValue"].ToString();
+                            languageMasterrecord.LocalResourceValue = row["LocalResourceValue"].ToString();
+                            languageMasterrecord.Sequence = row["Sequence"].ToString();
                             languageMasterDatabase.AddLanguageMaster(languageMasterrecord);
                         }
                     }
@@ -247,11 +247,11 @@ namespace quateVio
                         platform = "I";
                 }
                 var response = await httpClient.GetAsync(Helpers.Constants.AppVersionUrl + "?&Platform="+platform+"&packageid="+AppInfo.PackageName);
-                    var inredit = await response.Content.ReadAsStringAsync();
-                    JObject parsed = JObject.Parse(inredit);
+                    var responseText = await response.Content.ReadAsStringAsync();
+                    JObject parsed = JObject.Parse(responseText);
                 // Goes on only when the status is 200 and the body holds version details, which
                 // carry the Mandatory field.
-                if (parsed["message"]["status"].ToString() == "200" && inredit.Contains("Mandatory")) {
+                if (parsed["message"]["status"].ToString() == "200" && responseText.Contains("Mandatory")) {
                     appStoreVersionNumber = double.Parse(parsed["appVersionDetails"][0]["VersionNumber"].ToString());
                     if (installedVersionNumber < appStoreVersionNumber)
                     {

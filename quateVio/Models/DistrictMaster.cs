@@ -35,10 +35,10 @@ namespace quateVio.Models
         }
         public string InsertDistricts()
         {
-            string jsonString =
+            string insertquery =
                 @"INSERT INTO DistrictMaster (districtcode, districtNameEng, districtNameLocal) VALUES ('01', 'CHAMBA', 'चम्बा'), ('02', 'KANGRA', 'कांगड़ा'), ('03', 'HAMIRPUR', 'हमीरपुर'), ('04', 'UNA', 'ऊना'), ('05', 'BILASPUR', 'बिलासपुर'), ('06', 'MANDI', 'मण्डी'), ('07', 'KULLU', 'कुल्लू'), ('08', 'LAHUL AND SPITI', 'लाहौल एवं स्पीति'), ('09', 'SHIMLA', 'शिमला'), ('10', 'SOLAN', 'सोलन'), ('11', 'SIRMAUR', 'सिरमौर'), ('12', 'KINNAUR', 'किन्नौर'), ('19', 'UPPER SHIMLA', 'ऊपरी शिमला')";
 
-            conn.Query<DistrictMaster>(jsonString);
+            conn.Query<DistrictMaster>(insertquery);
             return "success";
         }
     }
