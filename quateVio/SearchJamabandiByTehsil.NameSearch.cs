@@ -229,21 +229,21 @@ namespace quateVio
             familyid = selectedItem.family;
             ownername = selectedItem.name;
             List<SearchByTehsil> khewatkhatauni = new List<SearchByTehsil>();
-            string[] key1List = selectedkhewats.Split(',');
-            if (key1List.Length > 1 )
+            string[] khewatsnumber = selectedkhewats.Split(',');
+            if (khewatsnumber.Length > 1 )
             {
-                for (int i = 0; i < key1List.Length; i++)
+                for (int i = 0; i < khewatsnumber.Length; i++)
                 {
                     SearchByTehsil khkh = new SearchByTehsil();
-                    if (key1List[i].Contains("(") && key1List[i].Contains(")"))
+                    if (khewatsnumber[i].Contains("(") && khewatsnumber[i].Contains(")"))
                     {
-                        khkh.khewats = App.GetLabelByKey("khatauni")+"  "+key1List[i];
+                        khkh.khewats = App.GetLabelByKey("khatauni")+"  "+khewatsnumber[i];
                         khkh.lblpdf = App.GetLabelByKey("pdf");
                         khkh.lblview = App.GetLabelByKey("view");
                     }
                     else
                     {
-                        khkh.khewats = App.GetLabelByKey("khewat") + "  " + key1List[i].Trim();
+                        khkh.khewats = App.GetLabelByKey("khewat") + "  " + khewatsnumber[i].Trim();
                         khkh.lblpdf = App.GetLabelByKey("pdf");
                         khkh.lblview = App.GetLabelByKey("view");
                     }
@@ -253,16 +253,16 @@ namespace quateVio
             else
             {
                 SearchByTehsil khkh = new SearchByTehsil();
-                string  i = key1List[0];
-                if (i.Contains("(") && i.Contains(")"))
+                string singlekhewat = khewatsnumber[0];
+                if (singlekhewat.Contains("(") && singlekhewat.Contains(")"))
                 {
-                    khkh.khewats = App.GetLabelByKey("khatauni") + "  " + i ;
+                    khkh.khewats = App.GetLabelByKey("khatauni") + "  " + singlekhewat ;
                     khkh.lblpdf = App.GetLabelByKey("pdf");
                     khkh.lblview = App.GetLabelByKey("view");
                 }
                 else
                 {
-                    khkh.khewats = App.GetLabelByKey("khewat") + "  " + i;
+                    khkh.khewats = App.GetLabelByKey("khewat") + "  " + singlekhewat;
                     khkh.lblpdf = App.GetLabelByKey("pdf");
                     khkh.lblview = App.GetLabelByKey("view");
                 }
@@ -597,25 +597,25 @@ namespace quateVio
         {
             string sql_Query1 = "Select khewats from searchByTehsil where family='"+EscapeSql(familyid)+ "' and name ='" + EscapeSql(ownername) + "'";
             var khewats = searchByTehsilDatabase.GetSearchByTehsil(sql_Query1).ToList().ElementAt(0).khewats;
-            string[] key1List = khewats.Split(',');
+            string[] khewatsnumber = khewats.Split(',');
 
-            if (key1List.Length > 1)
+            if (khewatsnumber.Length > 1)
             {
-                for (int i = 0; i < key1List.Length; i++)
+                for (int i = 0; i < khewatsnumber.Length; i++)
                 {
-                    if (key1List[i].Contains("("))
+                    if (khewatsnumber[i].Contains("("))
                     {
                         jamabanditype = "Khatauni";
-                        khatonicode = key1List[i].Split('(', ')')[1].Trim() + "00";
+                        khatonicode = khewatsnumber[i].Split('(', ')')[1].Trim() + "00";
                         khewatcode = "9999";
                         khasracode = "9999";
-                        kkkf = key1List[i].Split('(', ')')[1].Trim();
+                        kkkf = khewatsnumber[i].Split('(', ')')[1].Trim();
                     }
-                    else if (key1List[i].Contains("/"))
+                    else if (khewatsnumber[i].Contains("/"))
                     {
-                        var first = key1List[i].Split('/')[0].Trim();
-                        key1List[i] = key1List[i].Substring(key1List[i].IndexOf('/') + 1);
-                        var last = int.Parse(first) * 100 + int.Parse(key1List[i].Trim());
+                        var first = khewatsnumber[i].Split('/')[0].Trim();
+                        khewatsnumber[i] = khewatsnumber[i].Substring(khewatsnumber[i].IndexOf('/') + 1);
+                        var last = int.Parse(first) * 100 + int.Parse(khewatsnumber[i].Trim());
                         jamabanditype = "Khewat";
                         khewatcode = last.ToString();
                         khatonicode = "9999";
@@ -625,10 +625,10 @@ namespace quateVio
                     else
                     {
                         jamabanditype = "Khewat";
-                        khewatcode = key1List[i].Trim() + "00";
+                        khewatcode = khewatsnumber[i].Trim() + "00";
                         khatonicode = "9999";
                         khasracode = "9999";
-                        kkkf = key1List[i].Replace(" ", "");
+                        kkkf = khewatsnumber[i].Replace(" ", "");
                     }
 
                     deletenamebasedjamabndikk(kkkf,jamabanditype);
@@ -637,20 +637,20 @@ namespace quateVio
             }
             else
             {
-                var singlekey1 = key1List[0];
-                if (singlekey1.Contains("("))
+                var singlekhewat = khewatsnumber[0];
+                if (singlekhewat.Contains("("))
                 {
                     jamabanditype = "Khatauni";
-                    khatonicode = key1List[0].Split('(', ')')[1].Trim() + "00";
+                    khatonicode = khewatsnumber[0].Split('(', ')')[1].Trim() + "00";
                     khewatcode = "9999";
                     khasracode = "9999";
                     kkkf=khatonicode.Remove(khatonicode.Length - 2);
                 }
-                else if (singlekey1.Contains("/"))
+                else if (singlekhewat.Contains("/"))
                 {
-                    var first = singlekey1.Split('/')[0].Trim();
-                    singlekey1 = singlekey1.Substring(singlekey1.IndexOf('/') + 1);
-                    var last = int.Parse(first) * 100 + int.Parse(singlekey1.Trim());
+                    var first = singlekhewat.Split('/')[0].Trim();
+                    singlekhewat = singlekhewat.Substring(singlekhewat.IndexOf('/') + 1);
+                    var last = int.Parse(first) * 100 + int.Parse(singlekhewat.Trim());
                     jamabanditype = "Khewat";
                     khewatcode = last.ToString();
                     khatonicode = "9999";

@@ -22,13 +22,13 @@ namespace quateVio
             clickedfrom = "V";
             // Matches the owner name exactly and uses only the first row's khewats. If no row
             // matches, the namebase fields keep the values left by the previous run.
-            ownerNamelist = ownerNameDatabase.GetOwnerName("Select khewats from ownername where name='" + EscapeSqlValue(namebaseownername) + "'").ToList();
+            ownerNamelist = ownerNameDatabase.GetOwnerName("Select khewats from ownername where name='" + SqlText(namebaseownername) + "'").ToList();
             if (ownerNamelist.Any()) {
-                string vt = ownerNamelist.ElementAt(0).khewats;
+                string ownerkhewats = ownerNamelist.ElementAt(0).khewats;
                 // Entries are separated by commas. Split always returns at least one element: an
                 // empty khewats string gives [""], which falls to the plain branch with khewatcode
                 // "00" and KKKF "".
-                string[] khewatsnumber = vt.Split(',');
+                string[] khewatsnumber = ownerkhewats.Split(',');
                 if (khewatsnumber.Length > 1)
                 {
                     // Each pass overwrites the same fields, so after the loop only the last
@@ -119,7 +119,7 @@ namespace quateVio
             var currentnamebasenetworkaccess = Connectivity.NetworkAccess;
             // The saved-search key includes Family. The viewjamabandi lookup further down does
             // not.
-            String wherenamebased = " DistrictCode = '" + EscapeSqlValue(districtcode) + "' and TehsilCode = '" + EscapeSqlValue(tehsilcode) + "' and VillageCode = '" + EscapeSqlValue(villagecode) + "' and Jyear = '" + EscapeSqlValue(jamyear) + "' and KKKF = '" + EscapeSqlValue(namebasekkkfvalues) + "' and JamabandiType = '" + EscapeSqlValue(namebasejamabanditype) + "' and Family ='" + EscapeSqlValue(Familyid) + "'";
+            String wherenamebased = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(namebasekkkfvalues) + "' and JamabandiType = '" + SqlText(namebasejamabanditype) + "' and Family ='" + SqlText(Familyid) + "'";
             saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + wherenamebased).ToList();
             if (saveJamabandilist.Any())
             {
@@ -160,7 +160,7 @@ namespace quateVio
                 {
                     // Looks for view data already stored locally for this key. If it exists, the
                     // page opens without any network call.
-                    string whereviewjamname = " DistrictCode = '" + EscapeSqlValue(districtcode) + "' and TehsilCode = '" + EscapeSqlValue(tehsilcode) + "' and VillageCode = '" + EscapeSqlValue(villagecode) + "' and Jyear = '" + EscapeSqlValue(jamyear) + "' and KKKF = '" + EscapeSqlValue(namebasekkkfvalues) + "' and JamabandiType = '" + EscapeSqlValue(namebasejamabanditype) + "'";
+                    string whereviewjamname = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(namebasekkkfvalues) + "' and JamabandiType = '" + SqlText(namebasejamabanditype) + "'";
                     viewJamabandilist = viewJamabandiDatabase.GetViewJamabandi("Select * from viewjamabandi where " + whereviewjamname).ToList();
                     if (viewJamabandilist.Any())
                     {
@@ -229,11 +229,11 @@ namespace quateVio
             {
                 // No saved search exists for this key, so every khewats entry is saved as its own
                 // row before the Family row and the fetch.
-                ownerNamelist = ownerNameDatabase.GetOwnerName("Select khewats from ownername where name='" + EscapeSqlValue(namebaseownername) + "'").ToList();
+                ownerNamelist = ownerNameDatabase.GetOwnerName("Select khewats from ownername where name='" + SqlText(namebaseownername) + "'").ToList();
                 if (ownerNamelist.Any())
                 {
-                    string vt = ownerNamelist.ElementAt(0).khewats;
-                    string[] khewatsnumber = vt.Split(',');
+                    string ownerkhewats = ownerNamelist.ElementAt(0).khewats;
+                    string[] khewatsnumber = ownerkhewats.Split(',');
                     if (khewatsnumber.Length > 1)
                     {
                         for (int j = 0; j < khewatsnumber.Length; j++)
@@ -309,7 +309,7 @@ namespace quateVio
 
                     // The Family row is keyed by Familyid in KKKF together with the fixed type
                     // 'Family', separate from the per-entry rows saved above.
-                    string whereOld = " DistrictCode = '" + EscapeSqlValue(districtcode) + "' and TehsilCode = '" + EscapeSqlValue(tehsilcode) + "' and VillageCode = '" + EscapeSqlValue(villagecode) + "' and Jyear = '" + EscapeSqlValue(jamyear) + "' and KKKF = '" + EscapeSqlValue(Familyid) + "' and JamabandiType ='Family'";
+                    string whereOld = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(Familyid) + "' and JamabandiType ='Family'";
                     saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + whereOld).ToList();
                     if (saveJamabandilist.Any())
                     {
@@ -407,7 +407,7 @@ namespace quateVio
         {
             // The delete key must match the fields set below (KKKF, JamabandiType, Family), or
             // stale rows would survive next to the new one.
-            String wherekk = " DistrictCode = '" + EscapeSqlValue(districtcode) + "' and TehsilCode = '" + EscapeSqlValue(tehsilcode) + "' and VillageCode = '" + EscapeSqlValue(villagecode) + "' and Jyear = '" + EscapeSqlValue(jamyear) + "' and KKKF = '" + EscapeSqlValue(kkk) + "' and JamabandiType = '" + EscapeSqlValue(jamtype) + "' and Family ='" + EscapeSqlValue(Familyid) + "'";
+            String wherekk = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(kkk) + "' and JamabandiType = '" + SqlText(jamtype) + "' and Family ='" + SqlText(Familyid) + "'";
             saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + wherekk);
 
             SaveJamabandi saveJamabandi = new SaveJamabandi();
@@ -445,7 +445,7 @@ namespace quateVio
            
             HitServices service = new HitServices();
             var currentnamebasenetworkaccess = Connectivity.NetworkAccess;
-            String whereFam = " DistrictCode = '" + EscapeSqlValue(districtcode) + "' and TehsilCode = '" + EscapeSqlValue(tehsilcode) + "' and VillageCode = '" + EscapeSqlValue(villagecode) + "' and Jyear = '" + EscapeSqlValue(jamyear) + "' and KKKF = '" + EscapeSqlValue(Familyid) + "' and JamabandiType ='Family'";
+            String whereFam = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(Familyid) + "' and JamabandiType ='Family'";
             saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + whereFam).ToList();
             // With an existing row, "No" and an offline device both leave the saved row untouched.
             if (saveJamabandilist.Any())
@@ -533,16 +533,6 @@ namespace quateVio
         private void popupnamebaseshajraCancel_Clicked(object sender, EventArgs e)
         {
             popupnamebaseshajra.IsVisible = false;
-        }
-
-        /// <summary>
-        /// Doubles single quotes so the value can sit inside a '...' SQL literal: a'b becomes a''b.
-        /// A null input returns null, and string concatenation then turns it into an empty
-        /// comparison value.
-        /// </summary>
-        private static string EscapeSqlValue(string value)
-        {
-            return value?.Replace("'", "''");
         }
     }
 }

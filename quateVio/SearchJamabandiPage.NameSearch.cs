@@ -24,43 +24,43 @@ namespace quateVio
             string queryfordelete;
             if (reporttypeselected.Contains("Jamabandi"))
             {
-                queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(editor_kkkvalues.Text) + "' and JamabandiType = '" + EscapeLiteral(optiontypeselected) + "'";
+                queryfordelete = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(editor_kkkvalues.Text) + "' and JamabandiType = '" + SqlText(optiontypeselected) + "'";
             }
             else
             {
-                queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(Familyid) + "' and JamabandiType ='Family'";
+                queryfordelete = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(Familyid) + "' and JamabandiType ='Family'";
             }
 
             
             saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + queryfordelete);
             HitServices hitservices = new HitServices();
-            SaveJamabandi saveJamabandilist = new SaveJamabandi();
+            SaveJamabandi saveJamabandi = new SaveJamabandi();
             string di = picker_district.Items[picker_district.SelectedIndex];
-            saveJamabandilist.DistrictCode = districtcode;
-            saveJamabandilist.DistrictName = di;
-            saveJamabandilist.TehsilCode = tehsilcode;
-            saveJamabandilist.TehsilName = editor_tehsil.Text;
-            saveJamabandilist.VillageCode = villagecode;
-            saveJamabandilist.VillageName = editor_Village.Text;
-            saveJamabandilist.Jyear = jamyear;
-            saveJamabandilist.searchedthroughpagename = searchedthroughpagename;
-            saveJamabandilist.searchedthroughreport = searchedthroughreporttype;
-            saveJamabandilist.searchedthroughoption = searchedthroughoptiontype;
+            saveJamabandi.DistrictCode = districtcode;
+            saveJamabandi.DistrictName = di;
+            saveJamabandi.TehsilCode = tehsilcode;
+            saveJamabandi.TehsilName = editor_tehsil.Text;
+            saveJamabandi.VillageCode = villagecode;
+            saveJamabandi.VillageName = editor_Village.Text;
+            saveJamabandi.Jyear = jamyear;
+            saveJamabandi.searchedthroughpagename = searchedthroughpagename;
+            saveJamabandi.searchedthroughreport = searchedthroughreporttype;
+            saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
             if (reporttypeselected.Contains("Jamabandi"))
             {
                 
-                saveJamabandilist.KhewatCode = khewatcode;
-                saveJamabandilist.KhatauniCode = khatonicode;
-                saveJamabandilist.KhasraCode = khasracode;
-                saveJamabandilist.KKKF = editor_kkkvalues.Text;
-                saveJamabandilist.JamabandiType = optiontypeselected;
+                saveJamabandi.KhewatCode = khewatcode;
+                saveJamabandi.KhatauniCode = khatonicode;
+                saveJamabandi.KhasraCode = khasracode;
+                saveJamabandi.KKKF = editor_kkkvalues.Text;
+                saveJamabandi.JamabandiType = optiontypeselected;
                 
                 if(optiontypeselected.Equals("Khasra") && !string.IsNullOrEmpty(Preferences.Get("mapexistsornot", "")) && Preferences.Get("mapexistsornot", "").Contains("True")){
                     
-                    saveJamabandilist.Mapexists = "Y";
-                    saveJamabandilist.mapimage = App.mapimagetosave;
+                    saveJamabandi.Mapexists = "Y";
+                    saveJamabandi.mapimage = App.mapimagetosave;
 
-                    saveJamabandilist.mapstage = Preferences.Get("mapstage", "");
+                    saveJamabandi.mapstage = Preferences.Get("mapstage", "");
                 }
                 
 
@@ -68,10 +68,10 @@ namespace quateVio
             else if (reporttypeselected.Contains("Shajra Nasab"))
             {
                 
-                saveJamabandilist.KKKF = Familyid;
-                saveJamabandilist.JamabandiType = "Family";
-                saveJamabandilist.Family = Familyid;
-                saveJamabandilist.OwnerName = editor_shajravalues.Text;
+                saveJamabandi.KKKF = Familyid;
+                saveJamabandi.JamabandiType = "Family";
+                saveJamabandi.Family = Familyid;
+                saveJamabandi.OwnerName = editor_shajravalues.Text;
                 
             }
 
@@ -79,13 +79,13 @@ namespace quateVio
 
 
 
-            saveJamabandilist.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
-            saveJamabandiDatabase.AddSaveJamabandi(saveJamabandilist);
+            saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+            saveJamabandiDatabase.AddSaveJamabandi(saveJamabandi);
 
         }
         private void saveselectiononlyforpdf()
         {
-            string queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(editor_kkkvalues.Text) + "' and JamabandiType = '" + EscapeLiteral(optiontypeselected) + "'";
+            string queryfordelete = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(editor_kkkvalues.Text) + "' and JamabandiType = '" + SqlText(optiontypeselected) + "'";
             
 
             saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
@@ -154,14 +154,14 @@ namespace quateVio
             btn_namejamabandi.TextColor = Color.White;
             btn_nameshajra.TextColor = Color.Black;
            
-            List<string> params1s = new List<string>();
+            List<string> khewatitems = new List<string>();
 
             ownerNamelist = ownerNameDatabase.GetOwnerNameCustom("Select khewats from ownername where name = ?", new string[] { namebaseownername }).ToList();
 
             if (ownerNamelist.Any()) {
                 lbl_namebaseshajra.IsVisible = false;
-                string temparams = ownerNamelist.ElementAt(0).khewats;
-                if (temparams.Contains("X") || temparams.Contains("Not Defined"))
+                string ownerkhewats = ownerNamelist.ElementAt(0).khewats;
+                if (ownerkhewats.Contains("X") || ownerkhewats.Contains("Not Defined"))
                 {
                     picker_namebasejambandi.IsVisible = false;
                     picker_namebasejambandi.SelectedIndex = -1;
@@ -174,32 +174,32 @@ namespace quateVio
                     picker_namebasejambandi.ItemsSource = ownerNamelist;
                     lbl_notanowner.IsVisible = false;
                     stack_dwnldbuttonsnamebased.IsVisible = true;
-                    string[] params3s = temparams.Split(',');
-                    if (params3s.Length > 1){
-                        for (int i = 0; i < params3s.Length; i++)
+                    string[] khewatsnumber = ownerkhewats.Split(',');
+                    if (khewatsnumber.Length > 1){
+                        for (int i = 0; i < khewatsnumber.Length; i++)
                         {
-                            if (params3s[i].Contains("(") && params3s[i].Contains(")"))
+                            if (khewatsnumber[i].Contains("(") && khewatsnumber[i].Contains(")"))
                             {
-                                params1s.Add(App.GetLabelByKey("khatauni") + params3s[i]);
+                                khewatitems.Add(App.GetLabelByKey("khatauni") + khewatsnumber[i]);
                             }
                             else
                             {
-                                params1s.Add(App.GetLabelByKey("khewat") + params3s[i]);
+                                khewatitems.Add(App.GetLabelByKey("khewat") + khewatsnumber[i]);
                             }
 
                         }
                     }
                     else {
-                        string temparams6 = params3s[0];
-                        if (temparams6.Contains("(") && temparams6.Contains(")")) {
-                            params1s.Add(App.GetLabelByKey("khatauni") + temparams6);
+                        string singlekhewat = khewatsnumber[0];
+                        if (singlekhewat.Contains("(") && singlekhewat.Contains(")")) {
+                            khewatitems.Add(App.GetLabelByKey("khatauni") + singlekhewat);
                         }
                         else
                         {
-                            params1s.Add(App.GetLabelByKey("khewat") + temparams6);
+                            khewatitems.Add(App.GetLabelByKey("khewat") + singlekhewat);
                         }
                     }
-                    picker_namebasejambandi.ItemsSource = params1s;
+                    picker_namebasejambandi.ItemsSource = khewatitems;
                     picker_namebasejambandi.ItemDisplayBinding = new Binding(".");
                     picker_namebasejambandi.SelectedIndex = 0;
                 }
@@ -266,10 +266,10 @@ namespace quateVio
 
         private void picker_namebasejambandi_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var genderPicker = sender as Picker;
+            var picker = sender as Picker;
             String selectedValue_kkk;
             if (picker_namebasejambandi.SelectedIndex != -1 ) {
-                selectedValue_kkk = genderPicker.SelectedItem.ToString();
+                selectedValue_kkk = picker.SelectedItem.ToString();
                 if (selectedValue_kkk.Contains(App.GetLabelByKey("khewat")))
                 {
                     khatonicode = "9999";
@@ -319,26 +319,26 @@ namespace quateVio
             if (ownerNamelist.Any())
             {
                 
-                string temparams = ownerNamelist.ElementAt(0).khewats;
+                string ownerkhewats = ownerNamelist.ElementAt(0).khewats;
 
-                string[] params3s = temparams.Split(',');
-                if (params3s.Length > 1)
+                string[] khewatsnumber = ownerkhewats.Split(',');
+                if (khewatsnumber.Length > 1)
                 {
-                    for (int i = 0; i < params3s.Length; i++)
+                    for (int i = 0; i < khewatsnumber.Length; i++)
                     {
-                        if (params3s[i].Contains("("))
+                        if (khewatsnumber[i].Contains("("))
                         {
                             namebasejamabanditype = "Khatauni";
-                            khatonicode = params3s[i].Split('(', ')')[1].Trim() + "00";
+                            khatonicode = khewatsnumber[i].Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
                             namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
-                        else if (params3s[i].Contains("/"))
+                        else if (khewatsnumber[i].Contains("/"))
                         {
-                            string banumber = params3s[i].Split('/')[0].Trim();
-                            params3s[i] = params3s[i].Substring(params3s[i].IndexOf("/") + 1);
-                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(params3s[i].Trim());
+                            string banumber = khewatsnumber[i].Split('/')[0].Trim();
+                            khewatsnumber[i] = khewatsnumber[i].Substring(khewatsnumber[i].IndexOf("/") + 1);
+                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(khewatsnumber[i].Trim());
                             namebasejamabanditype = "Khewat";
                             khewatcode = khewatnumber.ToString();
                             khatonicode = "9999";
@@ -348,30 +348,30 @@ namespace quateVio
                         else
                         {
                             namebasejamabanditype = "Khewat";
-                            khewatcode = params3s[i].Trim() + "00";
+                            khewatcode = khewatsnumber[i].Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
-                            namebasekkkfvalues = params3s[i].Replace(" ", "");
+                            namebasekkkfvalues = khewatsnumber[i].Replace(" ", "");
                         }
 
                     }
                 }
                 else
                 {
-                    string temparams6 = params3s[0];
-                    if (temparams6.Contains("("))
+                    string singlekhewat = khewatsnumber[0];
+                    if (singlekhewat.Contains("("))
                     {
                         namebasejamabanditype = "Khatauni";
-                        khatonicode = params3s[0].Split('(', ')')[1].Trim() + "00";
+                        khatonicode = khewatsnumber[0].Split('(', ')')[1].Trim() + "00";
                         khewatcode = "9999";
                         khasracode = "9999";
                         namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                     }
-                    else if (temparams6.Contains("/"))
+                    else if (singlekhewat.Contains("/"))
                     {
-                        string banumber = temparams6.Split('/')[0].Trim();
-                        temparams6 = temparams6.Substring(temparams6.IndexOf("/") + 1);
-                        int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(temparams6.Trim());
+                        string banumber = singlekhewat.Split('/')[0].Trim();
+                        singlekhewat = singlekhewat.Substring(singlekhewat.IndexOf("/") + 1);
+                        int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(singlekhewat.Trim());
                         namebasejamabanditype = "Khewat";
                         khewatcode = khewatnumber.ToString();
                         khatonicode = "9999";
@@ -381,7 +381,7 @@ namespace quateVio
                     else
                     {
                         namebasejamabanditype = "Khewat";
-                        khewatcode = temparams.Trim() + "00";
+                        khewatcode = ownerkhewats.Trim() + "00";
                         khatonicode = "9999";
                         khasracode = "9999";
                         namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
@@ -390,7 +390,7 @@ namespace quateVio
                 }
             }
 
-            string queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(namebasekkkfvalues) + "' and JamabandiType = '" + EscapeLiteral(namebasejamabanditype) + "'";
+            string queryfordelete = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(namebasekkkfvalues) + "' and JamabandiType = '" + SqlText(namebasejamabanditype) + "'";
             saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
             
             if (saveJamabandilist.Any())
@@ -429,9 +429,9 @@ namespace quateVio
                         HitServices hitservices = new HitServices();
                         Loading_activity.IsVisible = true;
                         lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
-                        int ownerdetails1 = await hitservices.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
+                        int result = await hitservices.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
                         Loading_activity.IsVisible = false;
-                        if (ownerdetails1 == 200)
+                        if (result == 200)
                         {
                             if (clickedfrom.Contains("V"))
                             {
@@ -460,26 +460,26 @@ namespace quateVio
 
                 if (ownerNamelist.Any())
                 {
-                    string temparams = ownerNamelist.ElementAt(0).khewats;
+                    string ownerkhewats = ownerNamelist.ElementAt(0).khewats;
                     
-                    string[] params3s = temparams.Split(',');
-                    if (params3s.Length > 1)
+                    string[] khewatsnumber = ownerkhewats.Split(',');
+                    if (khewatsnumber.Length > 1)
                     {
-                        for (int i = 0; i < params3s.Length; i++)
+                        for (int i = 0; i < khewatsnumber.Length; i++)
                         {
-                            if (params3s[i].Contains("("))
+                            if (khewatsnumber[i].Contains("("))
                             {
                                 namebasejamabanditype = "Khatauni";
-                                khatonicode = params3s[i].Split('(', ')')[1].Trim() + "00";
+                                khatonicode = khewatsnumber[i].Split('(', ')')[1].Trim() + "00";
                                 khewatcode = "9999";
                                 khasracode = "9999";
                                 namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                             }
-                            else if (params3s[i].Contains("/"))
+                            else if (khewatsnumber[i].Contains("/"))
                             {
-                                string banumber = params3s[i].Split('/')[0].Trim();
-                                params3s[i] = params3s[i].Substring(params3s[i].IndexOf("/") + 1);
-                                int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(params3s[i].Trim());
+                                string banumber = khewatsnumber[i].Split('/')[0].Trim();
+                                khewatsnumber[i] = khewatsnumber[i].Substring(khewatsnumber[i].IndexOf("/") + 1);
+                                int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(khewatsnumber[i].Trim());
                                 namebasejamabanditype = "Khewat";
                                 khewatcode = khewatnumber.ToString();
                                 khatonicode = "9999";
@@ -489,10 +489,10 @@ namespace quateVio
                             else
                             {
                                 namebasejamabanditype = "Khewat";
-                                khewatcode = params3s[i].Trim() + "00";
+                                khewatcode = khewatsnumber[i].Trim() + "00";
                                 khatonicode = "9999";
                                 khasracode = "9999";
-                                namebasekkkfvalues = params3s[i].Replace(" ", "");
+                                namebasekkkfvalues = khewatsnumber[i].Replace(" ", "");
                             }
 
                             deletenamebasedjamabndikk(namebasekkkfvalues, namebasejamabanditype);
@@ -502,20 +502,20 @@ namespace quateVio
                     }
                     else
                     {
-                        string temparams6 = params3s[0];
-                        if (temparams6.Contains("("))
+                        string singlekhewat = khewatsnumber[0];
+                        if (singlekhewat.Contains("("))
                         {
                             namebasejamabanditype = "Khatauni";
-                            khatonicode = params3s[0].Split('(', ')')[1].Trim() + "00";
+                            khatonicode = khewatsnumber[0].Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
                             namebasekkkfvalues = khatonicode.Remove(khatonicode.Length - 2);
                         }
-                        else if (temparams6.Contains("/"))
+                        else if (singlekhewat.Contains("/"))
                         {
-                            string banumber = temparams6.Split('/')[0].Trim();
-                            temparams6 = temparams6.Substring(temparams6.IndexOf("/") + 1);
-                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(temparams6.Trim());
+                            string banumber = singlekhewat.Split('/')[0].Trim();
+                            singlekhewat = singlekhewat.Substring(singlekhewat.IndexOf("/") + 1);
+                            int khewatnumber = (int.Parse(banumber) * 100) + int.Parse(singlekhewat.Trim());
                             namebasejamabanditype = "Khewat";
                             khewatcode = khewatnumber.ToString();
                             khatonicode = "9999";
@@ -525,7 +525,7 @@ namespace quateVio
                         else
                         {
                             namebasejamabanditype = "Khewat";
-                            khewatcode = temparams.Trim() + "00";
+                            khewatcode = ownerkhewats.Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
                             namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
@@ -538,7 +538,7 @@ namespace quateVio
 
 
 
-                    queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(Familyid) + "' and JamabandiType ='Family'";
+                    queryfordelete = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(Familyid) + "' and JamabandiType ='Family'";
 
 
                     saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
@@ -574,12 +574,12 @@ namespace quateVio
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
                         clickedfrom = "P";
-                        string kk00s = picker_namebasejambandi.SelectedItem.ToString().Trim();
+                        string khatas = picker_namebasejambandi.SelectedItem.ToString().Trim();
                         
-                        if (kk00s.Contains(App.GetLabelByKey("khewat")))
+                        if (khatas.Contains(App.GetLabelByKey("khewat")))
                         {
                             namebasejamabanditype = "Khewat";
-                            khewatcode = kk00s.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
+                            khewatcode = khatas.Replace(App.GetLabelByKey("khewat"), "").Trim() + "00";
                             khatonicode = "9999";
                             khasracode = "9999";
                             namebasekkkfvalues = khewatcode.Remove(khewatcode.Length - 2);
@@ -591,7 +591,7 @@ namespace quateVio
                         else
                         {
                             namebasejamabanditype = "Khatauni";
-                            khatonicode = kk00s.Replace(App.GetLabelByKey("khatauni"), "").Trim();
+                            khatonicode = khatas.Replace(App.GetLabelByKey("khatauni"), "").Trim();
                             khatonicode = khatonicode.Split('(', ')')[1].Trim() + "00";
                             khewatcode = "9999";
                             khasracode = "9999";
@@ -601,9 +601,9 @@ namespace quateVio
                         HitServices hitservices = new HitServices();
                         Loading_activity.IsVisible = true;
                         lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
-                        int ownerdetails1 = await hitservices.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
+                        int result = await hitservices.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, namebasejamabanditype, khewatcode, khatonicode, khasracode, namebasekkkfvalues);
                         Loading_activity.IsVisible = false;
-                        if (ownerdetails1 == 200)
+                        if (result == 200)
                         {
                             if (clickedfrom.Contains("V"))
                             {
@@ -633,17 +633,12 @@ namespace quateVio
         }
 
         private void deletenamebasedjamabndikk(string kkk,string jamtype) {
-            string queryfordelete = " DistrictCode = '" + EscapeLiteral(districtcode) + "' and TehsilCode = '" + EscapeLiteral(tehsilcode) + "' and VillageCode = '" + EscapeLiteral(villagecode) + "' and Jyear = '" + EscapeLiteral(jamyear) + "' and KKKF = '" + EscapeLiteral(kkk) + "' and JamabandiType = '" + EscapeLiteral(jamtype) + "' and Family ='" + EscapeLiteral(Familyid) + "'";
+            string queryfordelete = " DistrictCode = '" + SqlText(districtcode) + "' and TehsilCode = '" + SqlText(tehsilcode) + "' and VillageCode = '" + SqlText(villagecode) + "' and Jyear = '" + SqlText(jamyear) + "' and KKKF = '" + SqlText(kkk) + "' and JamabandiType = '" + SqlText(jamtype) + "' and Family ='" + SqlText(Familyid) + "'";
 
             saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + queryfordelete).ToList();
             if (saveJamabandilist.Any()) {
                 saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + queryfordelete);
             }   
-        }
-
-        private static string EscapeLiteral(object value)
-        {
-            return (Convert.ToString(value) ?? string.Empty).Replace("'", "''");
         }
     }
 }

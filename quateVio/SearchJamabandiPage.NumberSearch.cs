@@ -305,19 +305,14 @@ namespace quateVio
 
         }
 
-        static string EscapeSqlLiteral(string value)
-        {
-            return value?.Replace("'", "''");
-        }
-
         /***this function is called when the user Hits on view jamabandi button**/
         async void btn_viewjamabandi_Clicked(object sender, EventArgs e)
         {
             clickedfrom = "V";
             HitServices service = new HitServices();
             var n = Connectivity.NetworkAccess;
-            string queryStringF1 = " DistrictCode = " + "'" + EscapeSqlLiteral(districtcode) + "'" + " and TehsilCode = " + "'" + EscapeSqlLiteral(tehsilcode) + "'" + " and VillageCode = " + "'" + EscapeSqlLiteral(villagecode) + "'" + " and Jyear = " + "'" + EscapeSqlLiteral(jamyear) + "'" + " and KKKF = " + "'" + EscapeSqlLiteral(editor_kkkvalues.Text) + "'" + " and JamabandiType = " + "'" + EscapeSqlLiteral(optiontypeselected) + "'";
-            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from saveJamabandi where " + queryStringF1).ToList();
+            string conditions = " DistrictCode = " + "'" + SqlText(districtcode) + "'" + " and TehsilCode = " + "'" + SqlText(tehsilcode) + "'" + " and VillageCode = " + "'" + SqlText(villagecode) + "'" + " and Jyear = " + "'" + SqlText(jamyear) + "'" + " and KKKF = " + "'" + SqlText(editor_kkkvalues.Text) + "'" + " and JamabandiType = " + "'" + SqlText(optiontypeselected) + "'";
+            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from saveJamabandi where " + conditions).ToList();
             if (saveJamabandilist.Any())
             {
                 var action = await DisplayActionSheet(App.GetLabelByKey("jamsaved") + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")) ?? "";
@@ -388,14 +383,14 @@ namespace quateVio
             clickedfrom = "Map";
             HitServices service = new HitServices();
             var n = Connectivity.NetworkAccess;
-            string queryStringF1 = " DistrictCode = " + "'" + EscapeSqlLiteral(districtcode) + "'" + " and TehsilCode = " + "'" + EscapeSqlLiteral(tehsilcode) + "'" + " and VillageCode = " + "'" + EscapeSqlLiteral(villagecode) + "'" + " and Jyear = " + "'" + EscapeSqlLiteral(jamyear) + "'" + " and KKKF = " + "'" + EscapeSqlLiteral(editor_kkkvalues.Text) + "'" + " and JamabandiType = " + "'" + EscapeSqlLiteral(optiontypeselected) + "'";
-            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from saveJamabandi where " + queryStringF1).ToList();
+            string conditions = " DistrictCode = " + "'" + SqlText(districtcode) + "'" + " and TehsilCode = " + "'" + SqlText(tehsilcode) + "'" + " and VillageCode = " + "'" + SqlText(villagecode) + "'" + " and Jyear = " + "'" + SqlText(jamyear) + "'" + " and KKKF = " + "'" + SqlText(editor_kkkvalues.Text) + "'" + " and JamabandiType = " + "'" + SqlText(optiontypeselected) + "'";
+            saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from saveJamabandi where " + conditions).ToList();
             if (saveJamabandilist.Any())
             {
-                var  x = saveJamabandilist.ElementAt(0).Mapexists;
-                if (!string.IsNullOrEmpty(x))
+                var mapexists = saveJamabandilist.ElementAt(0).Mapexists;
+                if (!string.IsNullOrEmpty(mapexists))
                 {
-                    if (x.Contains("Y"))
+                    if (mapexists.Contains("Y"))
                     {
                         var action = await DisplayActionSheet(App.GetLabelByKey("mapsaved") + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("downloadagain"), App.GetLabelByKey("viewmap")) ?? "";
 

@@ -29,9 +29,9 @@ namespace quateVio
             editor_kkkvalues.Text = "";
             
 
-            TehsilMaster m_objTypesModel = e.Item as TehsilMaster;
-            editor_tehsil.Text = m_objTypesModel.tehsilName;
-            tehsilcode = m_objTypesModel.tehsilcode;
+            TehsilMaster selectedTehsil = e.Item as TehsilMaster;
+            editor_tehsil.Text = selectedTehsil.tehsilName;
+            tehsilcode = selectedTehsil.tehsilcode;
             editor_Village.Text = "";
             popuptehsil.IsVisible = false;
 
@@ -218,10 +218,10 @@ namespace quateVio
 
         private async void SearchVillageList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            VillageMaster m_objTypesModel = e.Item as VillageMaster;
-            editor_Village.Text = m_objTypesModel.villagename;
+            VillageMaster selectedVillage = e.Item as VillageMaster;
+            editor_Village.Text = selectedVillage.villagename;
             popupvillage.IsVisible = false;
-            villagecode = m_objTypesModel.villagecode;
+            villagecode = selectedVillage.villagecode;
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
