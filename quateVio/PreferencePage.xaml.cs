@@ -245,7 +245,7 @@ namespace quateVio
             {
                 BarBackgroundColor = Color.FromHex("#598cc3"),
                 BarTextColor = Color.WhiteSmoke,
-            }; ;
+            };
         }
     }
 }

@@ -275,7 +275,7 @@ namespace quateVio
         {
             var khewatkhatauni = e.Item;
 
-            selectedvalue = khewatkhatauni.ToString().Replace(App.GetLabelByKey("khewat"), "").Replace(App.GetLabelByKey("khatauni"), "").Trim(); ;
+            selectedvalue = khewatkhatauni.ToString().Replace(App.GetLabelByKey("khewat"), "").Replace(App.GetLabelByKey("khatauni"), "").Trim();
          
             if (selectedvalue.Contains("/") == true)
             {
@@ -318,7 +318,7 @@ namespace quateVio
         {
             var khewatkhatauni = ((ImageButton)sender).CommandParameter;
 
-            selectedvalue = khewatkhatauni.ToString().Replace(App.GetLabelByKey("khewat"), "").Replace(App.GetLabelByKey("khatauni"), "").Trim(); ;
+            selectedvalue = khewatkhatauni.ToString().Replace(App.GetLabelByKey("khewat"), "").Replace(App.GetLabelByKey("khatauni"), "").Trim();
 
             if (selectedvalue.Contains("/") == true)
             {
@@ -354,7 +354,7 @@ namespace quateVio
             if (current == NetworkAccess.Internet)
             {
                 HitServices service = new HitServices();
-                var result = await service.GetJamabandiPDFurl(districtcode, tehsilcode, villagecode, jamyear, jamabanditype, khewatcode, khatonicode, khasracode);
+                await service.GetJamabandiPDFurl(districtcode, tehsilcode, villagecode, jamyear, jamabanditype, khewatcode, khatonicode, khasracode);
 
                 Loading_activity.IsVisible = false;
             }

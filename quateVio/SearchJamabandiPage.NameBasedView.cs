@@ -1,4 +1,3 @@
-#pragma warning disable CS0618 // Type or member is obsolete
 using quateVio.Models;
 using quateVio.WebApi;
 using System;
@@ -313,8 +312,7 @@ namespace quateVio
                     saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi("Select * from savejamabandi where " + whereOld).ToList();
                     if (saveJamabandilist.Any())
                     {
-                        String query = "delete from SaveJamabandi where " + whereOld;
-                        saveJamabandiDatabase.DeleteCustomSaveJamabandi(query);
+                        saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + whereOld);
                     }
                     SaveJamabandi saveJamabandi = new SaveJamabandi();
                     // Requires a selected district. A SelectedIndex of -1 makes the Items indexer
@@ -465,8 +463,7 @@ namespace quateVio
                         Loading_activity.IsVisible = false;
                         // The old row is deleted before the new one is inserted so that only one
                         // Family row per key remains.
-                        String query = "delete from SaveJamabandi where " + whereFam;
-                        saveJamabandiDatabase.DeleteCustomSaveJamabandi(query);
+                        saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + whereFam);
                         SaveJamabandi saveJamabandi = new SaveJamabandi();
                         var districtnamenamebasedshajra = picker_district.Items[picker_district.SelectedIndex];
                         saveJamabandi.DistrictCode = @districtcode;

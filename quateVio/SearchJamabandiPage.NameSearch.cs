@@ -33,7 +33,6 @@ namespace quateVio
 
             
             saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + queryfordelete);
-            HitServices hitservices = new HitServices();
             SaveJamabandi saveJamabandi = new SaveJamabandi();
             string di = picker_district.Items[picker_district.SelectedIndex];
             saveJamabandi.DistrictCode = districtcode;
@@ -219,7 +218,7 @@ namespace quateVio
             lbl_namebaseshajra.IsVisible = false;
             if (picker_namebasejambandi.SelectedIndex != -1)
             {
-                string selectename = picker_namebasejambandi.Items[picker_namebasejambandi.SelectedIndex].ToString();
+                string selectename = picker_namebasejambandi.Items[picker_namebasejambandi.SelectedIndex];
                 if (selectename.Contains("X") || selectename.Contains("Not Defined"))
                 {
                     picker_namebasejambandi.IsVisible = false;

@@ -55,7 +55,7 @@ namespace quateVio
                     if (optiontypeselected.Equals("Khewat"))
                     {
                         Loading_activity.IsVisible = true;
-                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("FetchingKhewat"); ;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("FetchingKhewat");
                         var result = await service.GetKhewat(districtcode, tehsilcode, villagecode, jamyear);
                         Loading_activity.IsVisible = false;
                         if (result == 200)
@@ -74,7 +74,7 @@ namespace quateVio
                     else if (optiontypeselected.Equals("Khatauni"))
                     {
                         Loading_activity.IsVisible = true;
-                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingkhatauni"); ;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingkhatauni");
                         var result = await service.GetKhatoni(districtcode, tehsilcode, villagecode, jamyear);
                         Loading_activity.IsVisible = false;
                         if (result == 200)
@@ -93,7 +93,7 @@ namespace quateVio
                     else if (optiontypeselected.Equals("Khasra"))
                     {
                         Loading_activity.IsVisible = true;
-                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingkhasra"); ;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingkhasra");
                         var result = await service.GetKhasra(districtcode, tehsilcode, villagecode, jamyear);
                         Loading_activity.IsVisible = false;
                         if (result == 200)
@@ -119,7 +119,7 @@ namespace quateVio
                         stack_shajrabuttons.IsVisible = false;
                         stack_dwnldbuttonsnamebased.IsVisible = false;
                         Loading_activity.IsVisible = true;
-                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchowner"); ;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchowner");
                         var result = await service.GetShajraNames(districtcode, tehsilcode, villagecode, jamyear);
                         Loading_activity.IsVisible = false;
                         if (result == 200)
@@ -280,13 +280,13 @@ namespace quateVio
                 clickedfrom = "P";
                 HitServices service = new HitServices();
                 Loading_activity.IsVisible = true;
-                lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingpdf"); ;
+                lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingpdf");
                 var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
                 Loading_activity.IsVisible = false;
 
                 //get the pdf url from the webservice with district code, tehsil code, village code and jamyear
                 Loading_activity.IsVisible = true;
-                lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingpdf"); ;
+                lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingpdf");
                 var result2 = await service.GetJamabandiPDFurl(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode);
                 Loading_activity.IsVisible = false;
                 if (result == 200 && result2 != null)
@@ -327,7 +327,7 @@ namespace quateVio
                     {
 
                         Loading_activity.IsVisible = true;
-                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam"); ;
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
                         var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
 
                         Loading_activity.IsVisible = false;
@@ -356,7 +356,7 @@ namespace quateVio
                 {
 
                     Loading_activity.IsVisible = true;
-                    lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam"); ;
+                    lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
                     var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
 
                     Loading_activity.IsVisible = false;
@@ -404,8 +404,8 @@ namespace quateVio
                             {
 
                                 Loading_activity.IsVisible = true;
-                                lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam"); ;
-                                var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
+                                lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
+                                await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
                                 
                                 var result2 = await service.Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text);
                                 Loading_activity.IsVisible = false;
@@ -441,9 +441,9 @@ namespace quateVio
                         {
 
                             Loading_activity.IsVisible = true;
-                            lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam"); ;
-                            var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
-                            var result2 = await service.Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text);
+                            lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
+                            await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
+                            await service.Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text);
                             Loading_activity.IsVisible = false;
                             saveselection();
                             if (Preferences.Get("mapexistsornot","").Contains("True"))
@@ -467,11 +467,11 @@ namespace quateVio
                     {
 
                         Loading_activity.IsVisible = true;
-                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam"); ;
-                        var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
+                        lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
+                        await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
 
 
-                        var result2 = await service.Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text);
+                        await service.Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text);
                         Loading_activity.IsVisible = false;
                         saveselection();
                         if (Preferences.Get("mapexistsornot","").Contains("True"))
@@ -496,8 +496,8 @@ namespace quateVio
                 {
 
                     Loading_activity.IsVisible = true;
-                    lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam"); ;
-                    var result = await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
+                    lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("Fetchingjam");
+                    await service.GetViewJamabandi(districtcode, tehsilcode, villagecode, jamyear, optiontypeselected, khewatcode, khatonicode, khasracode, editor_kkkvalues.Text);
 
 
                     var result2 = await service.Getcheckmapexists(districtcode, tehsilcode, villagecode, jamyear, editor_kkkvalues.Text);

@@ -193,7 +193,6 @@ namespace quateVio
                     }
 
 
-                    HitServices hitServices = new HitServices();
 
                     SaveJamabandi saveJamabandi = new SaveJamabandi();
                     var selecteddistrict = picker_district.Items[picker_district.SelectedIndex];

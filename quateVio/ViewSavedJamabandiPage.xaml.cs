@@ -360,7 +360,7 @@ namespace quateVio
             string kkkf = arr[4];
             string jamtype = arr[5];
 
-            string conditions = " DistrictCode = '" + SqlValue(DistrictCode) + "' and TehsilCode = '" + SqlValue(TehsilCode) + "' and VillageCode = '" + SqlValue(VillageCode) + "' and Jyear = '" + SqlValue(Jyear) + "' and KKKF = '" + SqlValue(kkkf) + "' and JamabandiType = '" + SqlValue(jamtype) + "'"; ;
+            string conditions = " DistrictCode = '" + SqlValue(DistrictCode) + "' and TehsilCode = '" + SqlValue(TehsilCode) + "' and VillageCode = '" + SqlValue(VillageCode) + "' and Jyear = '" + SqlValue(Jyear) + "' and KKKF = '" + SqlValue(kkkf) + "' and JamabandiType = '" + SqlValue(jamtype) + "'";
 
             string deletesavedjamabandiquery = "delete from savejamabandi where " + conditions;
             saveJamabandiDatabase.DeleteCustomSaveJamabandi(deletesavedjamabandiquery);
