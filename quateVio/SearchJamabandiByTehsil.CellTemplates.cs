@@ -34,8 +34,6 @@ namespace quateVio
 
         private sealed class VillageCellTemplate
         {
-            internal SearchJamabandiByTehsil root;
-
             internal object LoadDataTemplate()
             {
                 var villageLabel = new Label

@@ -72,7 +72,7 @@ namespace quateVio
 
 
 
-            StackLayout SearchByKKNo_StackLayout = new StackLayout
+            StackLayout SearchByTehsil_StackLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
@@ -82,7 +82,7 @@ namespace quateVio
             lbl_searchbytehsil.FontSize = 16;
             lbl_searchbytehsil.FontAttributes = FontAttributes.Bold;
             lbl_searchbytehsil.Margin = new Thickness(2, 0, 2, 0);
-            SearchByKKNo_StackLayout.Children.Add(lbl_searchbytehsil);
+            SearchByTehsil_StackLayout.Children.Add(lbl_searchbytehsil);
 
             lbl_searchbytehsil1 = new Label { StyleId = "lbl_searchbytehsil1" };
             lbl_searchbytehsil1.TextType = TextType.Html;
@@ -91,7 +91,7 @@ namespace quateVio
             lbl_searchbytehsil1.FontSize = 16;
             lbl_searchbytehsil1.FontAttributes = FontAttributes.Bold;
             lbl_searchbytehsil1.Margin = new Thickness(2, 0, 2, 0);
-            SearchByKKNo_StackLayout.Children.Add(lbl_searchbytehsil1);
+            SearchByTehsil_StackLayout.Children.Add(lbl_searchbytehsil1);
 
             ScrollView scrollView = new ScrollView
             {
@@ -319,7 +319,6 @@ namespace quateVio
             stackLayout_main.Children.Add(grid_labels);
 
             listview_namelist = new ListView { StyleId = "listview_namelist" };
-            DataTemplate ProjectDetailTemplate = CreateNameListItemTemplate();
 
             listview_namelist.HasUnevenRows = true;
             listview_namelist.SeparatorColor = Color.Navy;
@@ -327,12 +326,12 @@ namespace quateVio
             Grid.SetRow(listview_namelist, 1);
             listview_namelist.IsVisible = false;
             listview_namelist.BackgroundColor = Color.White;
-            listview_namelist.ItemTemplate = ProjectDetailTemplate;
+            listview_namelist.ItemTemplate = CreateNameListItemTemplate();
             stackLayout_main.Children.Add(listview_namelist);
 
 
             scrollView.Content = stackLayout_main;
-            SearchByKKNo_StackLayout.Children.Add(scrollView);
+            SearchByTehsil_StackLayout.Children.Add(scrollView);
 
             Frame frame_footer = new Frame
             {
@@ -355,10 +354,10 @@ namespace quateVio
 
             frame_footer.Content = stackLayout_footer;
 
-            SearchByKKNo_StackLayout.Children.Add(frame_footer);
+            SearchByTehsil_StackLayout.Children.Add(frame_footer);
 
             Grid general_grid_main = new Grid();
-            general_grid_main.Children.Add(SearchByKKNo_StackLayout);
+            general_grid_main.Children.Add(SearchByTehsil_StackLayout);
 
             popuptehsil = new ContentView
             {
@@ -412,8 +411,7 @@ namespace quateVio
             SearchTehsilList.SeparatorColor = Color.Navy;
             SearchTehsilList.ItemTapped += SearchTehsilList_ItemTapped;
             SearchTehsilList.BackgroundColor = Color.White;
-            DataTemplate SearchKeyWordList = new DataTemplate(new TehsilCellTemplate().LoadDataTemplate);
-            SearchTehsilList.ItemTemplate = SearchKeyWordList;
+            SearchTehsilList.ItemTemplate = new DataTemplate(new TehsilCellTemplate().LoadDataTemplate);
             popuptehsil_StackLayout_Items.Children.Add(SearchTehsilList);
 
             popuptehsilCancel = new Button { StyleId = "popuptehsilCancel" };
@@ -484,8 +482,7 @@ namespace quateVio
             SearchVillageList.SeparatorColor = Color.Navy;
             SearchVillageList.ItemTapped += SearchVillageList_ItemTapped;
             SearchVillageList.BackgroundColor = Color.White;
-            DataTemplate SearchVillagepopupList = new DataTemplate(new VillageCellTemplate().LoadDataTemplate);
-            SearchVillageList.ItemTemplate = SearchVillagepopupList;
+            SearchVillageList.ItemTemplate = new DataTemplate(new VillageCellTemplate().LoadDataTemplate);
             popupvillage_StackLayout_Items.Children.Add(SearchVillageList);
 
             popupvillageCancel = new Button { StyleId = "popupvillageCancel" };
@@ -517,8 +514,7 @@ namespace quateVio
             listview_khewatkhatauni.SeparatorColor = Color.Navy;
             listview_khewatkhatauni.VerticalOptions = LayoutOptions.CenterAndExpand;
             listview_khewatkhatauni.BackgroundColor = Color.White;
-            DataTemplate khewatkhatauniList = new DataTemplate(new KhewatCellTemplate { root = this }.LoadDataTemplate);
-            listview_khewatkhatauni.ItemTemplate = khewatkhatauniList;
+            listview_khewatkhatauni.ItemTemplate = new DataTemplate(new KhewatCellTemplate { root = this }.LoadDataTemplate);
             popupkhewatkhatauni_StackLayout_Items.Children.Add(listview_khewatkhatauni);
 
             Grid khewatkhatauni_grid_save_canel = new Grid { Margin = new Thickness(10) };
