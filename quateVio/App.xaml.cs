@@ -68,14 +68,14 @@ namespace quateVio
                 }
                 catch
                 {
-                    Language = 0;
+                    Language = (int)Helpers.Constants.Languageselected.English;
 
                 }
 
             }
             else
             {
-                Language = 0;
+                Language = (int)Helpers.Constants.Languageselected.English;
             }
             // Language is an int, so the formatted SQL only swaps a constant into the CASE. For
             // example, Language 1 gives "case when (1 = 0)", which is false, so LocalResourceValue
@@ -118,7 +118,7 @@ namespace quateVio
             return returnvalue;
         }
         public static int Getsavedlanguage() {
-            int languageselected = 0;
+            int languageselected = (int)Helpers.Constants.Languageselected.English;
              // Also refreshes the shared savedUserPreferList. Returns 0 when no preference is
              // stored.
              savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
@@ -242,7 +242,7 @@ namespace quateVio
                 HttpClient httpClient = new HttpClient();
                 // The service takes "A" for Android and "I" for iOS.
                 string platform = "A";
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                         platform = "I";
                 }

@@ -36,7 +36,7 @@ namespace quateVio
         void English_Tapped(object sender, System.EventArgs e)
         {
             // 0 is English and 1 is Hindi, matching the 0 test in the label query.
-            languagecode = 0;
+            languagecode = (int)Helpers.Constants.Languageselected.English;
 
 
             savePreferenceslist = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
@@ -65,7 +65,7 @@ namespace quateVio
 
             // Only code 0 keeps ResourceValue. Any other code, e.g. 1, gives "case when (1 = 0)",
             // which is false, so LocalResourceValue comes back under the ResourceValue alias.
-            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language.ToString())).ToList();
+            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
             // Re-read after the write so the cached list matches what is now stored.
             App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
@@ -77,7 +77,7 @@ namespace quateVio
 
         void Hindi_Tapped(object sender, System.EventArgs e)
         {
-            languagecode = 1;
+            languagecode = (int)Helpers.Constants.Languageselected.Hindi;
 
 
             savePreferenceslist = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
@@ -100,7 +100,7 @@ namespace quateVio
 
             App.Language = languagecode;
 
-            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language.ToString())).ToList();
+            App.MyLanguage = languageMasterDatabase.GetLanguageMaster(String.Format("select MultipleResourceKey,ResourceKey, (case when ({0} = 0) then ResourceValue else LocalResourceValue end)ResourceValue from  LanguageMaster", App.Language)).ToList();
             App.savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
             Application.Current.MainPage = new NavigationPage(new PreferencePage()) { BarBackgroundColor = Color.FromHex("#598cc3"), BarTextColor = Color.WhiteSmoke };

@@ -78,7 +78,7 @@ namespace quateVio
             popupDistrict.IsVisible = true;
             districtMasterlist = districtMasterdatabase.GetDistrictMaster("Select * from districtmaster order by districtNameEng ASC").ToList();
             picker_district.ItemsSource = districtMasterlist;
-            if (App.Language == 0)
+            if (App.Language == (int)Helpers.Constants.Languageselected.English)
             {
                 picker_district.ItemDisplayBinding = new Binding("districtNameEng");
             }
@@ -142,9 +142,9 @@ namespace quateVio
         private void btn_language_Clicked(object sender, EventArgs e)
         {
             picker_language.Title = App.GetLabelByKey("language");
-            if (App.Language == 0)
+            if (App.Language == (int)Helpers.Constants.Languageselected.English)
             {
-                languagecode = 1;
+                languagecode = (int)Helpers.Constants.Languageselected.Hindi;
 
                 savePreferenceslist = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
 
@@ -173,7 +173,7 @@ namespace quateVio
             }
             else
             {
-                languagecode = 0;
+                languagecode = (int)Helpers.Constants.Languageselected.English;
                 savePreferenceslist = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
                 SavePreferences s = new SavePreferences();
                 s.languagepref = languagecode;
@@ -209,7 +209,7 @@ namespace quateVio
             }
             else
             {
-                languagecode = 0;
+                languagecode = (int)Helpers.Constants.Languageselected.English;
             }
         }
 

@@ -79,7 +79,7 @@ namespace quateVio
             popupkhewatkhatauniCancel.Text = App.GetLabelByKey("cancel");
             districtMasterslist = districtMasterDatabase.GetDistrictMaster("Select * from districtMaster  order by districtNameEng ASC").ToList();
             picker_district.ItemsSource = districtMasterslist;
-            if (App.Getsavedlanguage() == 0)
+            if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
             {
                 picker_district.ItemDisplayBinding = new Binding("districtNameEng");
             }
@@ -110,7 +110,7 @@ namespace quateVio
 
                 editor_tehsil.Text = "";
 
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     tehsilMasterslist = tehsilMasterDatabase.GetTehsilMaster("Select districtcode,tehsilcode,tehsilNameEng as tehsilName from TehsilMaster where districtcode ='" + districtcode + "' order by tehsilNameEng ASC").ToList();
                 }
@@ -141,7 +141,7 @@ namespace quateVio
 
         private void SearchBar_tehsil_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (App.Getsavedlanguage() == 0)
+            if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
             {
                 if (!string.IsNullOrEmpty(SearchBar_tehsil.Text))
                 {
@@ -231,7 +231,7 @@ namespace quateVio
                 }
             }
             Loading_activity.IsVisible = false;
-            if (App.Getsavedlanguage() == 0)
+            if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
             {
                 villageMasterslist = villageMasterDatabase.GetVillageMaster("Select districtcode,tehsilcode,villagecode,villagename as villagename from villageMaster where districtcode ='" + districtcode + "'  and tehsilcode ='" + tehsilcode + "' order by villagename ASC").ToList();
             }
@@ -261,7 +261,7 @@ namespace quateVio
         {
             if (!string.IsNullOrEmpty(SearchBar_Village.Text))
             {
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     villageMasterslist = villageMasterDatabase.GetVillageMasterCustom("Select districtcode,tehsilcode,villagecode,villagename as villagename from villageMaster where districtcode = ?  and tehsilcode = ? and  villagename like ?", new string[] { districtcode, tehsilcode, "%" + SearchBar_Village.Text + "%" }).ToList();
                 }
@@ -272,7 +272,7 @@ namespace quateVio
             }
             else
             {
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     villageMasterslist = villageMasterDatabase.GetVillageMaster("Select districtcode,tehsilcode,villagecode,villagename as villagename from villageMaster where districtcode ='" + districtcode + "'  and tehsilcode ='" + tehsilcode + "' order by villagename ASC").ToList();
                 }

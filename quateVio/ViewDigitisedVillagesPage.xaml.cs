@@ -68,7 +68,7 @@ namespace quateVio
             districtMasterslist = districtMasterDatabase.GetDistrictMaster("Select * from districtMaster  order by districtNameEng ASC").ToList();
             picker_district.ItemsSource = districtMasterslist;
             // Language 0 shows English names; any other value shows local names.
-            if (App.Getsavedlanguage() == 0)
+            if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
             {
                 this.picker_district.ItemDisplayBinding = new Binding("districtNameEng");
             }
@@ -105,7 +105,7 @@ namespace quateVio
             // list entry.
             districtcode = districtMasterslist.ElementAt(picker_district.SelectedIndex).districtcode;
 
-            if (App.Getsavedlanguage() == 0)
+            if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
             {
                 // The name column is aliased to tehsilName so the popup template binds the same
                 // property in either language.
@@ -206,7 +206,7 @@ namespace quateVio
 
             // Hidden on every path, including the paths that never showed it.
             Loading_activity.IsVisible = false;
-            if (App.Getsavedlanguage() == 0)
+            if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
             {
                 // The name column is aliased to villagename in both languages, so the list
                 // template's {Binding villagename} works for either one.
@@ -235,7 +235,7 @@ namespace quateVio
 
             if (!string.IsNullOrEmpty(SearchBar_tehsil.Text))
             {
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     tehsilMasterslist = tehsilMasterDatabase.GetTehsilMasterCustom("Select districtcode,tehsilcode,tehsilNameEng as tehsilName from TehsilMaster where districtcode = ? and  tehsilNameEng like ?", new string[] { districtcode, "%" + SearchBar_tehsil.Text + "%" }).ToList();
                 }
@@ -246,7 +246,7 @@ namespace quateVio
             }
             else
             {
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     tehsilMasterslist = tehsilMasterDatabase.GetTehsilMasterCustom("Select districtcode,tehsilcode,tehsilNameEng as tehsilName from TehsilMaster where districtcode = ? order by tehsilNameEng ASC", new string[] { districtcode }).ToList();
                 }
@@ -289,7 +289,7 @@ namespace quateVio
         {
             if (!string.IsNullOrEmpty(SearchBar_Village.Text))
             {
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     villageMasterslist = villageMasterDatabase.GetVillageMasterCustom("Select districtcode,tehsilcode,villagecode,villagename as villagename from villageMaster where districtcode = ?  and tehsilcode = ? and  villagename like ?", new string[] { districtcode, tehsilcode, "%" + SearchBar_Village.Text + "%" }).ToList();
                 }
@@ -300,7 +300,7 @@ namespace quateVio
             }
             else
             {
-                if (App.Getsavedlanguage() == 0)
+                if (App.Getsavedlanguage() == (int)Helpers.Constants.Languageselected.English)
                 {
                     villageMasterslist = villageMasterDatabase.GetVillageMasterCustom("Select districtcode,tehsilcode,villagecode,villagename as villagename from villageMaster where districtcode = ?  and tehsilcode = ? order by villagename ASC", new string[] { districtcode, tehsilcode }).ToList();
                 }

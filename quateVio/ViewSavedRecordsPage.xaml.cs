@@ -33,10 +33,10 @@ namespace quateVio
             }
             catch
             {
-                savedlang = 0;
+                savedlang = (int)Helpers.Constants.Languageselected.English;
             }
 
-            if (savedlang == 0)
+            if (savedlang == (int)Helpers.Constants.Languageselected.English)
             {
                 finalquery = "";
                 saveJamabandilist = new List<SaveJamabandi>();

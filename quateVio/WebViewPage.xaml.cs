@@ -15,7 +15,7 @@ namespace quateVio
             lbl_subtitle.Text = App.GetLabelByKey("deptt");
             lbl_loading.Text = App.GetLabelByKey("loading");
             pdfurl = url;            
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 urlencoded = url;
                 webView.Source = new Uri(url);
