@@ -141,9 +141,9 @@ namespace quateVio
         /// </summary>
         private async void SearchTehsilList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            TehsilMaster student = e.Item as TehsilMaster;
-            editor_tehsil.Text = student.tehsilName;
-            tehsilcode = student.tehsilcode;
+            TehsilMaster selectedTehsil = e.Item as TehsilMaster;
+            editor_tehsil.Text = selectedTehsil.tehsilName;
+            tehsilcode = selectedTehsil.tehsilcode;
             editor_Village.Text = "";
             popuptehsil.IsVisible = false;
 
@@ -326,10 +326,10 @@ namespace quateVio
         /// </summary>
         private void SearchVillageList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            VillageMaster student = e.Item as VillageMaster;
-            editor_Village.Text = student.villagename;
+            VillageMaster selectedVillage = e.Item as VillageMaster;
+            editor_Village.Text = selectedVillage.villagename;
             popupvillage.IsVisible = false;
-            villagecode = student.villagecode;
+            villagecode = selectedVillage.villagecode;
         }
 
         private void popupvillageCancel_Clicked(object sender, EventArgs e)

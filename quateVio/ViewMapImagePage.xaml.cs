@@ -37,8 +37,7 @@ namespace quateVio
             // Single quotes are doubled so a value containing an apostrophe stays inside its
             // quoted SQL literal; a null value is interpolated as nothing.
             string wherestr = $"DistrictCode = '{EscapeSql(districtcode)}' and TehsilCode = '{EscapeSql(tehsilcode)}' and VillageCode = '{EscapeSql(villagecode)}' and Jyear = '{EscapeSql(jamyear)}' and KKKF = '{EscapeSql(Khasra)}' and JamabandiType = 'Khasra'";
-            var querysavejamabandi = new SaveJamabandiDatabase().GetSaveJamabandi($"Select * from savejamabandi where {wherestr} ");
-            var listsavejamabandi = querysavejamabandi.ToList();
+            var listsavejamabandi = new SaveJamabandiDatabase().GetSaveJamabandi($"Select * from savejamabandi where {wherestr} ").ToList();
             // At least one saved row must match; with an empty result, ElementAt(0) throws and the
             // page is never built.
             var imagebytes = listsavejamabandi.ElementAt(0).mapimage;
@@ -47,8 +46,7 @@ namespace quateVio
             // the same bytes.
             img_mapimage.Source = ImageSource.FromStream(() =>
             {
-                byte[] img = imagebytes;
-                return new System.IO.MemoryStream(img);
+                return new System.IO.MemoryStream(imagebytes);
             });
 
             this.lbl_mapinfo.Text = listsavejamabandi.ElementAt(0).mapstage;
@@ -110,7 +108,7 @@ namespace quateVio
                 double currentScale = Scale + (e.Scale - 1) * StartScale;
                 // This allows some overshoot past 1–4 while the fingers are down. On completion,
                 // the scale springs back into range.
-                Scale = Clamp(currentScale, 0.85 , 4.6);
+                Scale = Clamp(currentScale, MIN_SCALE * (1 - OVERSHOOT), MAX_SCALE * (1 + OVERSHOOT));
             }
 
             if (e.Status == GestureStatus.Completed)

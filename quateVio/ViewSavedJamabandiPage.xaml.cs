@@ -79,9 +79,9 @@ namespace quateVio
 
         async void listView_jamabandidetails_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var jamabandiList = e.Item as SaveJamabandi;
-            string khattiekhata = jamabandiList.KKKF;
-            string jamtype = jamabandiList.JamabandiType;
+            var jamabandi = e.Item as SaveJamabandi;
+            string khattiekhata = jamabandi.KKKF;
+            string jamtype = jamabandi.JamabandiType;
             string conditions = " DistrictCode = '" + SqlValue(DistrictCode) + "' and TehsilCode = '" + SqlValue(TehsilCode) + "' and VillageCode = '" + SqlValue(VillageCode) + "' and Jyear = '" + SqlValue(Jyear) + "' and KKKF = '" + SqlValue(khattiekhata) + "' and JamabandiType = '" + SqlValue(jamtype) + "'";
             string selectviewjamabandiquery = "Select * from viewjamabandi where " + conditions;
 
@@ -297,7 +297,7 @@ namespace quateVio
                 }
 
                 HitServices service = new HitServices();
-                await service.GetJamabandiPDFurl(DistrictCode.ToString(), TehsilCode.ToString(), VillageCode.ToString(), Jyear.ToString(), jamtype, khewatcode, khatonicode, khasracode);
+                await service.GetJamabandiPDFurl(DistrictCode, TehsilCode, VillageCode, Jyear, jamtype, khewatcode, khatonicode, khasracode);
                 Loading_activity.IsVisible = false;
 
             }

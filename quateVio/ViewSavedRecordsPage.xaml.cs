@@ -120,17 +120,17 @@ namespace quateVio
 
         private void listView_saveddetails_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var list = e.Item as SaveJamabandi;
-            string DistrictCode = list.DistrictCode.ToString();
-            string TehsilCode = list.TehsilCode.ToString();
-            string VillageCode = list.VillageCode.ToString();
-            string Jyear = list.Jyear.ToString();
-            string DistrictName = list.DistrictName.ToString();
-            string TehsilName = list.TehsilName.ToString();
-            string VillageName = list.VillageName.ToString();
-            string searchedthroughpagename = list.searchedthroughpagename.ToString();
-            string searchedthroughreport = list.searchedthroughreport.ToString();
-            string searchedthroughoption = list.searchedthroughoption.ToString();
+            var record = e.Item as SaveJamabandi;
+            string DistrictCode = record.DistrictCode.ToString();
+            string TehsilCode = record.TehsilCode.ToString();
+            string VillageCode = record.VillageCode.ToString();
+            string Jyear = record.Jyear.ToString();
+            string DistrictName = record.DistrictName.ToString();
+            string TehsilName = record.TehsilName.ToString();
+            string VillageName = record.VillageName.ToString();
+            string searchedthroughpagename = record.searchedthroughpagename.ToString();
+            string searchedthroughreport = record.searchedthroughreport.ToString();
+            string searchedthroughoption = record.searchedthroughoption.ToString();
 
             if (searchedthroughpagename.Contains("View Jamabandi") || searchedthroughpagename.Contains("Tehsil"))
             {
@@ -194,8 +194,8 @@ namespace quateVio
                 if (cell.View.BackgroundColor == default(Xamarin.Forms.Color))
                 {
                     cell.View.BackgroundColor = isRowEven
-                            ? (Xamarin.Forms.Color)Xamarin.Forms.Color.FromHex("#FFFFFF")
-                            : (Xamarin.Forms.Color)Xamarin.Forms.Color.FromHex("#FCF2F0");
+                            ? Xamarin.Forms.Color.FromHex("#FFFFFF")
+                            : Xamarin.Forms.Color.FromHex("#FCF2F0");
 
                 }
             }

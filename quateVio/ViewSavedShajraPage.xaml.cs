@@ -105,8 +105,8 @@ namespace quateVio
 
         async void pdfimage_Tapped(object sender, EventArgs e)
         {
-            var viewcell = (ImageButton)sender;
-            string[] uniqueid = viewcell.CommandParameter.ToString().Split(',');
+            var imageButton = (ImageButton)sender;
+            string[] uniqueid = imageButton.CommandParameter.ToString().Split(',');
             string districtCode = uniqueid[0];
             string tehsilCode = uniqueid[1];
             string villageCode = uniqueid[2];
@@ -133,8 +133,8 @@ namespace quateVio
 
         void deleteimage_Tapped(object sender, EventArgs e)
         {
-            var viewcell = (ImageButton)sender;
-            string[] uniqueid = viewcell.CommandParameter.ToString().Split(',');
+            var imageButton = (ImageButton)sender;
+            string[] uniqueid = imageButton.CommandParameter.ToString().Split(',');
             string districtCode = uniqueid[0];
             string tehsilCode = uniqueid[1];
             string villageCode = uniqueid[2];
@@ -142,8 +142,8 @@ namespace quateVio
             string Kkkf = uniqueid[4];
             string type = uniqueid[5];
 
-            string deletequery = " DistrictCode = '" + SqlText(districtCode) +"' and TehsilCode = '" + SqlText(tehsilCode) +"' and VillageCode = '" + SqlText(villageCode) + "' and Jyear = '" + SqlText(jyear) +"' and KKKF = '" + SqlText(Kkkf) +"' and JamabandiType = '"+ SqlText(type) + "'";
-            saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from savejamabandi where " + deletequery);
+            string conditions = " DistrictCode = '" + SqlText(districtCode) +"' and TehsilCode = '" + SqlText(tehsilCode) +"' and VillageCode = '" + SqlText(villageCode) + "' and Jyear = '" + SqlText(jyear) +"' and KKKF = '" + SqlText(Kkkf) +"' and JamabandiType = '"+ SqlText(type) + "'";
+            saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from savejamabandi where " + conditions);
 
             string searchquery = "Select DISTINCT(OwnerName),KKKF,(districtcode|| ','|| tehsilcode|| ','||villagecode|| ','||jyear|| ','||KKKF|| ','||JamabandiType) uniquekey,  '" + SqlText(App.GetLabelByKey("pdf")) + "' as lblpdf,'" + SqlText(App.GetLabelByKey("delete")) + "' as lbldelete from savejamabandi " +
                                  " where DistrictCode='" + SqlText(districtCode) + "' and TehsilCode='" + SqlText(tehsilCode) + "' and VillageCode='" + SqlText(villageCode) + "' and Jyear= '" + SqlText(jyear) + "'  and searchedthroughpagename ='" + SqlText(searchedthrupagename) + "'";

@@ -42,7 +42,6 @@ namespace quateVio
 
                 string cltvatortxt = viewKhataunilist.ElementAt<ViewKhatauni>(0).cultivator;
                 viewkhatoni= viewKhataunilist.ElementAt<ViewKhatauni>(0).khatoni;
-                string khwat = viewKhataunilist.ElementAt<ViewKhatauni>(0).khewat;
                 string lagaantxt = viewKhataunilist.ElementAt<ViewKhatauni>(0).lagaan;
 
                 lbl_Khataunival.Text = viewkhatoni;

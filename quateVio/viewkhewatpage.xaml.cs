@@ -27,7 +27,6 @@ namespace quateVio
                 var mutabla= viewKhewatlist.ElementAt(0).Mutabla;
                 var kafiyat= viewKhewatlist.ElementAt(0).kafiyat;
                 var naammalik= viewKhewatlist.ElementAt(0).NamMalik;
-                string grandtotal = viewKhewatlist.ElementAt(0).gTotalOrder;
                 lbl_KhewatDetails.Text= App.GetLabelByKey("khewatdtls");
                 lbl_khewat.FormattedText= new FormattedString { Spans = { new Span { Text = App.GetLabelByKey("khewat") }, new Span { Text = App.GetLabelByKey("oldkhewat"), TextDecorations = TextDecorations.Underline } } };
                 lbl_NamPati.Text = App.GetLabelByKey("naampati");
