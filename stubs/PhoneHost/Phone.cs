@@ -214,7 +214,7 @@ namespace PhoneHost
         {
             var list = Usable(Find(name)) as ListView;
             if (list == null) return null;
-            var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var items = list.TemplatedItems;
             if (int.TryParse(index, out var i) && i >= 0 && i < items.Count) return Show(list, items[i]);
             Event("NOT FOUND " + name + "#" + index);
             return null;
@@ -318,7 +318,7 @@ namespace PhoneHost
             switch (e = Usable(e))
             {
                 case null: return;
-                case Button button: ((IButtonController)button).SendClicked(); return;
+                case Button button: button.SendClicked(); return;
                 case ImageButton image: image.SendClicked(); return;
                 case RadioButton radio: radio.SetValueFromRenderer(RadioButton.IsCheckedProperty, true); return;
             }
@@ -395,7 +395,7 @@ namespace PhoneHost
             if (text != null) lines.Add(Name(e) + " " + e.GetType().Name + ": " + text);
             if (e is ListView list)
             {
-                var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                var items = list.TemplatedItems;
                 for (int i = 0; i < items.Count; i++)
                     lines.Add(Name(list) + "#" + i + " " + string.Join(" | ", Texts(Show(list, items[i]))));
             }

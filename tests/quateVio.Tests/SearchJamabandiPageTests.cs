@@ -17,8 +17,6 @@ namespace quateVio.Tests
             return Run("row SearchkkkList " + row);
         }
 
-        // Jobs
-
         [Fact]
         public void District_tehsil_village_and_year_are_chosen_through_the_popups()
         {
@@ -115,8 +113,6 @@ namespace quateVio.Tests
             Run("tap btn_downloadshajranamebased");
             Assert.Contains("familyid=F0007", Run("answer Yes"));
         }
-
-        // Rules the jobs rest on
 
         [Theory]
         [InlineData(0, 1, "jamabanditype=Khewat&khewatcode=1203&khatonicode=9999&khasracode=9999")]   // "12/3": 12*100+3

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace quateVio.Tests
 {
-    /// <summary>The jobs that refresh the app's lists from the land-records service, and the version check.</summary>
+    /// <summary>Refreshing the app's lists from the land-records service, and the version check.</summary>
     public class WebServiceTests : AppTest
     {
         public WebServiceTests() : base(false) { }
