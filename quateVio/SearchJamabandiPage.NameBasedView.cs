@@ -126,7 +126,7 @@ namespace quateVio
                 string portdatenamebase = saveJamabandilist.ElementAt(0).PortDate;
                 // Choosing cancel returns the cancel label and dismissing the sheet null, read as
                 // "", which contain neither option, so the handler then does nothing.
-                var whatToDonamebased = await DisplayActionSheet(App.GetLabelByKey("jamalredydown") + @portdatenamebase + ".\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")) ?? "";
+                var whatToDonamebased = await DisplayActionSheet(App.GetLabelByKey("jamalredydown") + portdatenamebase + ".\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("cancel"), null, App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")) ?? "";
 
                 // The picker selection replaces the codes derived from the owner record. An item
                 // "<khewat label> 12" gives khewatcode "1200" and KKKF "12", "12/3" gives 1203 and
@@ -318,11 +318,11 @@ namespace quateVio
                     // Requires a selected district. A SelectedIndex of -1 makes the Items indexer
                     // throw.
                     var districtnamenamebased = picker_district.Items[picker_district.SelectedIndex];
-                    saveJamabandi.DistrictCode = @districtcode;
-                    saveJamabandi.DistrictName = @districtnamenamebased;
-                    saveJamabandi.TehsilCode = @tehsilcode;
+                    saveJamabandi.DistrictCode = districtcode;
+                    saveJamabandi.DistrictName = districtnamenamebased;
+                    saveJamabandi.TehsilCode = tehsilcode;
                     saveJamabandi.TehsilName = editor_tehsil.Text;
-                    saveJamabandi.VillageCode = @villagecode;
+                    saveJamabandi.VillageCode = villagecode;
                     saveJamabandi.VillageName = editor_Village.Text;
                     saveJamabandi.Jyear = jamyear;
                     saveJamabandi.KKKF = Familyid;
@@ -331,7 +331,7 @@ namespace quateVio
                     saveJamabandi.OwnerName = editor_namebaseshajravalues.Text;
                     // PortDate is stored as text in device local time and is shown back in the
                     // already-saved prompts.
-                    saveJamabandi.PortDate = @DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+                    saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
                     saveJamabandi.searchedthroughpagename = searchedthroughpagename;
                     saveJamabandi.searchedthroughreport = searchedthroughreporttype;
                     saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
@@ -410,11 +410,11 @@ namespace quateVio
 
             SaveJamabandi saveJamabandi = new SaveJamabandi();
             var districtnamenamebased = picker_district.Items[picker_district.SelectedIndex];
-            saveJamabandi.DistrictCode = @districtcode;
-            saveJamabandi.DistrictName = @districtnamenamebased;
-            saveJamabandi.TehsilCode = @tehsilcode;
+            saveJamabandi.DistrictCode = districtcode;
+            saveJamabandi.DistrictName = districtnamenamebased;
+            saveJamabandi.TehsilCode = tehsilcode;
             saveJamabandi.TehsilName = editor_tehsil.Text;
-            saveJamabandi.VillageCode = @villagecode;
+            saveJamabandi.VillageCode = villagecode;
             saveJamabandi.VillageName = editor_Village.Text;
             saveJamabandi.Jyear = jamyear;
             saveJamabandi.KhewatCode = khewats;
@@ -427,7 +427,7 @@ namespace quateVio
             saveJamabandi.searchedthroughpagename = searchedthroughpagename;
             saveJamabandi.searchedthroughreport = searchedthroughreporttype;
             saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
-            saveJamabandi.PortDate = @DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+            saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
             saveJamabandiDatabase.AddSaveJamabandi(saveJamabandi);
 
         }
@@ -449,7 +449,7 @@ namespace quateVio
             if (saveJamabandilist.Any())
             {
                 var portdatenamebasedshajra = saveJamabandilist.ElementAt(0).PortDate;
-                var alreadysaveshajra = await DisplayAlert(App.GetLabelByKey("appname"), "Criteria Already Saved under 'Saved Records' on " + @portdatenamebasedshajra + ". Do you want to download again.", "Yes", "No");
+                var alreadysaveshajra = await DisplayAlert(App.GetLabelByKey("appname"), "Criteria Already Saved under 'Saved Records' on " + portdatenamebasedshajra + ". Do you want to download again.", "Yes", "No");
                 if (alreadysaveshajra)
                 {
                     if (currentnamebasenetworkaccess == NetworkAccess.Internet)
@@ -466,18 +466,18 @@ namespace quateVio
                         saveJamabandiDatabase.DeleteCustomSaveJamabandi("delete from SaveJamabandi where " + whereFam);
                         SaveJamabandi saveJamabandi = new SaveJamabandi();
                         var districtnamenamebasedshajra = picker_district.Items[picker_district.SelectedIndex];
-                        saveJamabandi.DistrictCode = @districtcode;
-                        saveJamabandi.DistrictName = @districtnamenamebasedshajra;
-                        saveJamabandi.TehsilCode = @tehsilcode;
+                        saveJamabandi.DistrictCode = districtcode;
+                        saveJamabandi.DistrictName = districtnamenamebasedshajra;
+                        saveJamabandi.TehsilCode = tehsilcode;
                         saveJamabandi.TehsilName = editor_tehsil.Text;
-                        saveJamabandi.VillageCode = @villagecode;
+                        saveJamabandi.VillageCode = villagecode;
                         saveJamabandi.VillageName = editor_Village.Text;
                         saveJamabandi.Jyear = jamyear;
                         saveJamabandi.KKKF = Familyid;
                         saveJamabandi.JamabandiType = "Family";
                         saveJamabandi.Family = Familyid;
                         saveJamabandi.OwnerName = editor_namebaseshajravalues.Text;
-                        saveJamabandi.PortDate = @DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+                        saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
                         saveJamabandi.searchedthroughpagename = searchedthroughpagename;
                         saveJamabandi.searchedthroughreport = searchedthroughreporttype;
                         saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
@@ -502,18 +502,18 @@ namespace quateVio
                     Loading_activity.IsVisible = false;
                     SaveJamabandi saveJamabandi = new SaveJamabandi();
                     var districtnamenamebasedshajra = picker_district.Items[picker_district.SelectedIndex];
-                    saveJamabandi.DistrictCode = @districtcode;
-                    saveJamabandi.DistrictName = @districtnamenamebasedshajra;
-                    saveJamabandi.TehsilCode = @tehsilcode;
+                    saveJamabandi.DistrictCode = districtcode;
+                    saveJamabandi.DistrictName = districtnamenamebasedshajra;
+                    saveJamabandi.TehsilCode = tehsilcode;
                     saveJamabandi.TehsilName = editor_tehsil.Text;
-                    saveJamabandi.VillageCode = @villagecode;
+                    saveJamabandi.VillageCode = villagecode;
                     saveJamabandi.VillageName = editor_Village.Text;
                     saveJamabandi.Jyear = jamyear;
                     saveJamabandi.KKKF = Familyid;
                     saveJamabandi.JamabandiType = "Family";
                     saveJamabandi.Family = Familyid;
                     saveJamabandi.OwnerName = editor_namebaseshajravalues.Text;
-                    saveJamabandi.PortDate = @DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+                    saveJamabandi.PortDate = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
                     saveJamabandi.searchedthroughpagename = searchedthroughpagename;
                     saveJamabandi.searchedthroughreport = searchedthroughreporttype;
                     saveJamabandi.searchedthroughoption = searchedthroughoptiontype;
