@@ -41,7 +41,7 @@ namespace quateVio
                     districtMasterDatabase.InsertDistricts();
 
                     tehsilMasterDatabase.InsertTehsils();
-                    Prefixed();
+                    LoadLanguageMaster();
                     savedUserPreferList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
                 }
                 catch (Exception ex)
@@ -52,10 +52,10 @@ namespace quateVio
             }
             // Runs on every start, so the language table always matches the bundled JSON, not only
             // on first install.
-            Prefixed();
+            LoadLanguageMaster();
             if (languageMasterDatabase.GetLanguageMaster("Select * from languageMaster").Any() == false)
             {
-                Prefixed();
+                LoadLanguageMaster();
             }
                 List<SavePreferences> tempPrefList = savePreferenceDatabase.GetSavePreference("select * from SavePreferences").ToList();
             if (tempPrefList.Count > 0)
@@ -130,7 +130,7 @@ namespace quateVio
             return languageselected;
     }
 
-    private void Prefixed()
+    private void LoadLanguageMaster()
         {
             try
             {

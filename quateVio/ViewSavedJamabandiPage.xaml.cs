@@ -199,8 +199,8 @@ namespace quateVio
                 string selectsavejamabandiquery = "Select * from savejamabandi where " + conditions;
                 var saveJamabandilist = saveJamabandiDatabase.GetSaveJamabandi(selectsavejamabandiquery).ToList<SaveJamabandi>();
 
-                string replydate = saveJamabandilist.ElementAt(0).PortDate;
-                if (await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("jamalredydown") + " " + replydate + " ." + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")))
+                string downloaddate = saveJamabandilist.ElementAt(0).PortDate;
+                if (await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("jamalredydown") + " " + downloaddate + " ." + "\n" + App.GetLabelByKey("doyou"), App.GetLabelByKey("viewsaved"), App.GetLabelByKey("downloadagain")))
                 {
                     await Navigation.PushAsync(new ViewJamabandiPage(DistrictCode, TehsilCode, VillageCode, Jyear, kkkf, jamtype));
                 }
